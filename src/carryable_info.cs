@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class carryable_info : MonoBehaviour {
+	public bool launchable = true;
+}

@@ -1,0 +1,9 @@
+public enum ZoneType {
+	None = 0,
+	Slow,
+	Ice,
+	Shovel,
+	Camera,
+	Fall,
+	Hit
+}

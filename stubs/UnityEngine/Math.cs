@@ -1,4 +1,4 @@
-// A stand-in for the Unity engine, not Unity: the maths types the game's scripts and the other stand-ins use.
+// A stand-in for the Unity engine, not Unity: its maths types.
 using System;
 using System.Globalization;
 
@@ -89,10 +89,7 @@ namespace UnityEngine
 		public Vector4 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
 		public void Normalize() { this = normalized; }
 		public static float Dot(Vector4 a, Vector4 b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-		public static float Distance(Vector4 a, Vector4 b) => (a - b).magnitude;
 		public static Vector4 Lerp(Vector4 a, Vector4 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-		public static Vector4 MoveTowards(Vector4 a, Vector4 b, float d) { Vector4 v = b - a; float m = v.magnitude; return m <= d || m == 0 ? b : a + v / m * d; }
-		public static Vector4 Scale(Vector4 a, Vector4 b) => new Vector4(a.x * b.x, a.y * b.y, a.z * b.z, a.w * b.w);
 		public static Vector4 operator +(Vector4 a, Vector4 b) => new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
 		public static Vector4 operator -(Vector4 a, Vector4 b) => new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
 		public static Vector4 operator -(Vector4 a) => new Vector4(-a.x, -a.y, -a.z, -a.w);
@@ -143,20 +140,17 @@ namespace UnityEngine
 			get
 			{
 				Quaternion q = unit;
-				// rotation matrix entries of R = Ry * Rx * Rz
-				float m12 = 2 * (q.y * q.z - q.w * q.x);
-				float sx = Mathf.Clamp(-m12, -1, 1);
-				float ex = MathF.Asin(sx), ey, ez;
-				if (MathF.Abs(sx) < 0.9999f)
+				// R = Ry * Rx * Rz: x from row 1, y from column 2, then z from what Ry * Rx leaves
+				float m02 = 2 * (q.x * q.z + q.w * q.y), m22 = 1 - 2 * (q.x * q.x + q.y * q.y), m12 = 2 * (q.y * q.z - q.w * q.x);
+				float m00 = 1 - 2 * (q.y * q.y + q.z * q.z), m10 = 2 * (q.x * q.y + q.w * q.z), m20 = 2 * (q.x * q.z - q.w * q.y);
+				float c = MathF.Sqrt(m02 * m02 + m22 * m22), ex = MathF.Atan2(-m12, c), ey, ez = 0;
+				if (c > 1e-5f)
 				{
-					ey = MathF.Atan2(2 * (q.x * q.z + q.w * q.y), 1 - 2 * (q.x * q.x + q.y * q.y));
-					ez = MathF.Atan2(2 * (q.x * q.y + q.w * q.z), 1 - 2 * (q.x * q.x + q.z * q.z));
+					ey = MathF.Atan2(m02, m22);
+					float sy = MathF.Sin(ey), cy = MathF.Cos(ey), sx = MathF.Sin(ex), cx = MathF.Cos(ex);
+					ez = MathF.Atan2(sy * sx * m00 + cx * m10 + cy * sx * m20, cy * m00 - sy * m20);
 				}
-				else
-				{
-					ey = MathF.Atan2(-2 * (q.x * q.z - q.w * q.y), 1 - 2 * (q.y * q.y + q.z * q.z));
-					ez = 0;
-				}
+				else ey = MathF.Atan2(-m20, m00);
 				return new Vector3(wrap(ex * Mathf.Rad2Deg), wrap(ey * Mathf.Rad2Deg), wrap(ez * Mathf.Rad2Deg));
 			}
 			set { this = Euler(value); }
@@ -228,17 +222,7 @@ namespace UnityEngine
 
 		public float this[int row, int col]
 		{
-			get
-			{
-				switch (row + col * 4)
-				{
-					case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
-					case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
-					case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
-					case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
-					default: throw new IndexOutOfRangeException();
-				}
-			}
+			get => (row + col * 4) switch { 0 => m00, 1 => m10, 2 => m20, 3 => m30, 4 => m01, 5 => m11, 6 => m21, 7 => m31, 8 => m02, 9 => m12, 10 => m22, 11 => m32, 12 => m03, 13 => m13, 14 => m23, 15 => m33, _ => throw new IndexOutOfRangeException() };
 			set
 			{
 				switch (row + col * 4)
@@ -336,9 +320,7 @@ namespace UnityEngine
 		public static float Max(float a, float b) => a > b ? a : b;
 		public static int Max(int a, int b) => a > b ? a : b;
 		public static float Min(params float[] v) { if (v.Length == 0) return 0; float r = v[0]; foreach (float f in v) if (f < r) r = f; return r; }
-		public static int Min(params int[] v) { if (v.Length == 0) return 0; int r = v[0]; foreach (int f in v) if (f < r) r = f; return r; }
 		public static float Max(params float[] v) { if (v.Length == 0) return 0; float r = v[0]; foreach (float f in v) if (f > r) r = f; return r; }
-		public static int Max(params int[] v) { if (v.Length == 0) return 0; int r = v[0]; foreach (int f in v) if (f > r) r = f; return r; }
 		public static float Pow(float f, float p) => MathF.Pow(f, p);
 		public static float Exp(float p) => MathF.Exp(p);
 		public static float Log(float f) => MathF.Log(f);
@@ -399,7 +381,6 @@ namespace UnityEngine
 		public static Color operator *(float f, Color x) => x * f;
 		public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
 		public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
 	}
 
 	public struct Rect

@@ -195,9 +195,22 @@ public class shop : MonoBehaviour {
 	}
 	
 	public void button_buy(Transform caller) {
+		shop_item si = caller.GetComponent<shop_item>();
+		int[] count = _gamedata.plr_data.collectibles_count;
+		if(_gamedata.plr_data.check_bought(si.descriptor.sku_id) || count[(int)ItemType.ITEM_COIN] < si.descriptor.coins_price) {
+			return;
+		}
+		count[(int)ItemType.ITEM_COIN] -= (int)si.descriptor.coins_price;
+		_gamedata.plr_data.set_bought(si.descriptor.sku_id);
+		_gamedata.plr_data.save(_gamedata.get_save_wrapper());
+		grays[si._id].gameObject.SetActive(true);
+		si.descriptor.bought_update = true;
 	}
 	
 	public void button_set(int _id) {
+		assign_current_id(_id);
+		set_indices();
+		generate_character();
 	}
 	
 	public void fold_all(int _exclude) {

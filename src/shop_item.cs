@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
 
 /// <summary>
 /// Shop entry that folds to item_size and extends to twice that when unfolded; buttons are shown

@@ -38,7 +38,7 @@ public class moveable_block : MonoBehaviour {
 
 		Vector3 target = get_real_transform().position + d * step;
 		foreach(Collider c in Physics.OverlapSphere(target, step * 0.45f))
-			if(!c.isTrigger && !c.transform.IsChildOf(transform))
+			if(!c.isTrigger && c.transform != get_real_transform())
 			{
 				Debug.Log(name + " blocked by " + c.name);
 				return false;
@@ -62,7 +62,7 @@ public class moveable_block : MonoBehaviour {
 		if(time >= push_time)
 		{
 			pushing = false;
-			Debug.Log(name + " pushed to " + transform.position.x.ToString("0.#") + ", " + transform.position.z.ToString("0.#"));
+			Debug.Log(name + " pushed to " + transform.position);
 		}
 	}
 }

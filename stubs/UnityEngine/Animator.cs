@@ -106,8 +106,6 @@ namespace UnityEngine
 		public float GetFloat(string name) { float v; parms.TryGetValue(name, out v); return v; }
 		public void SetBool(string name, bool value) { parms[name] = value ? 1f : 0f; }
 		public bool GetBool(string name) { return GetFloat(name) != 0f; }
-		public void SetInteger(string name, int value) { parms[name] = value; }
-		public int GetInteger(string name) { return (int)GetFloat(name); }
 
 		AnimatorStateInfo info(anim_state s, float t)
 		{

@@ -10,7 +10,7 @@ namespace UnityEngine
 		public PhysicMaterial(string name) { this.name = name ?? ""; }
 	}
 
-	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+	public enum CollisionFlags { None = 0, Sides = 1, Below = 4 }
 
 	// Shapes other than the box are a segment a-b swept by a radius r (a sphere when a == b).
 	public abstract class Collider : Component
@@ -186,7 +186,6 @@ namespace UnityEngine
 		public CharacterController controller;
 		public Collider collider;
 		public Vector3 point, normal, moveDirection;
-		public float moveLength;
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
 	}
@@ -197,8 +196,6 @@ namespace UnityEngine
 		public Vector3 center;
 		public float radius = 0.5f, height = 2f, stepOffset = 0.3f, skinWidth = 0.08f;
 		public bool isGrounded { get; private set; }
-		public Vector3 velocity { get; private set; }
-		public CollisionFlags collisionFlags { get; private set; }
 
 		void shape(out Vector3 c, out float r, out float h)
 		{
@@ -217,7 +214,7 @@ namespace UnityEngine
 
 		ControllerColliderHit hit(Collider col, Vector3 p, Vector3 n, Vector3 motion)
 		{
-			return new ControllerColliderHit { controller = this, collider = col, point = p, normal = n, moveDirection = motion.normalized, moveLength = motion.magnitude };
+			return new ControllerColliderHit { controller = this, collider = col, point = p, normal = n, moveDirection = motion.normalized };
 		}
 
 		public CollisionFlags Move(Vector3 motion)
@@ -266,9 +263,6 @@ namespace UnityEngine
 				f |= CollisionFlags.Below;
 				hits.Add(hit(ground, gp, Vector3.up, motion));
 			}
-			if(Time.deltaTime > 0f)
-				velocity = (transform.position - start) / Time.deltaTime;
-			collisionFlags = f;
 			foreach(ControllerColliderHit x in hits)
 				if(this)
 					gameObject.SendMessage("OnControllerColliderHit", x);

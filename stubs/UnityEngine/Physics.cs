@@ -14,7 +14,6 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 		static List<(CharacterController c, Collider t)> touching = new List<(CharacterController, Collider)>();
 
 		// Enabled colliders on active objects, in the order they were made.
@@ -62,21 +61,6 @@ namespace UnityEngine
 					hits.Add(new RaycastHit { point = t > 0f ? ray.GetPoint(t) - n * radius : c.ClosestPoint(ray.origin), normal = n, distance = t, collider = c });
 			}
 			return hits.ToArray();
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
-		{
-			hitInfo = new RaycastHit { distance = float.PositiveInfinity };
-			RaycastHit h;
-			foreach(Collider c in live())
-				if(c.Raycast(ray, out h, maxDistance) && h.distance < hitInfo.distance)
-					hitInfo = h;
-			return hitInfo.collider != null;
-		}
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
-		{
-			return Raycast(new Ray(origin, direction), out hitInfo, maxDistance);
 		}
 
 		// Closest pair between the controller's segment and the trigger by alternating projections (both convex).

@@ -1,9 +1,5 @@
 // Placeholder builders until issues 4, 5 and 6 write example/shop_scene.cs, actions_scene.cs and interactions_scene.cs: delete each one then.
 using UnityEngine;
 
-public static class shop_scene {
-	public static Transform build() { throw new System.NotImplementedException(); }
-	public static void make_shop_items(Transform game) { throw new System.NotImplementedException(); }
-}
 public static class actions_scene { public static void build(hero_scene s) { } }
 public static class interactions_scene { public static void build(hero_scene s) { } }

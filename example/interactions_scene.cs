@@ -28,8 +28,8 @@ public static class interactions_scene {
 
 	// A stair facing east, its trigger in front of a wall.
 	static stair make_stair(string name, Transform room, Vector3 p) {
-		stair s = box(name, room, p, new Vector3(0, 1, 0.3f), new Vector3(1.2f, 2, 0.8f), true, 90).AddComponent<stair>();
-		box("wall", s.transform, Vector3.zero, new Vector3(0, 1, -0.1f), new Vector3(1.2f, 2, 0.2f), false);
+		stair s = box(name, room, p, new Vector3(0, 1, 0.3f), new Vector3(3, 2, 0.8f), true, 90).AddComponent<stair>();
+		box("wall", s.transform, Vector3.zero, new Vector3(0, 1, -0.1f), new Vector3(3, 2, 0.2f), false);
 		return s;
 	}
 
@@ -139,6 +139,7 @@ public static class interactions_scene {
 			hero_scene.make("point_0", c, new Vector3(-6, 0, 4)).AddComponent<path_point>(),
 			hero_scene.make("point_1", c, new Vector3(-6, 0, 10)).AddComponent<path_point>() };
 		pf.speed = 1f;
+		pf.points[0].pause = pf.points[1].pause = 2f;
 
 		dungeon_object fg = make_object("falling_ground", c, new Vector3(-6, 0, -4), object_info.ObjectType.falling_ground);
 		BoxCollider ft = fg.gameObject.AddComponent<BoxCollider>();

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// An object of a dungeon room, its kind in its object_info: a platform moving between path points and carrying the hero,
+/// An object of a dungeon room, its kind in its object_info: a platform carrying the hero from path point to path point,
 /// falling ground that gives way under the hero (state 1), or an object the hero interacts with (it needs a key, else it
 /// fails and says on_interact_fail_dialog).
 /// </summary>
@@ -72,7 +72,10 @@ public class dungeon_object : MonoBehaviour {
 		transform.position	= Vector3.MoveTowards(transform.position, target, speed * game_data.Instance().life_time_delta);
 
 		if(transform.position == target)
+		{
+			Debug.Log(name + " at " + target);
 			_state_machine.change_state(1, points[point].pause);
+		}
 	}
 
 	void state_done_enter()
@@ -92,9 +95,11 @@ public class dungeon_object : MonoBehaviour {
 		}
 	}
 
+	// A platform waits at its point until the hero is aboard.
 	void state_done_update()
 	{
 		if(get_type() == object_info.ObjectType.platform && _state_machine.get_timer() <= 0)
+		if(game_data.Instance()._explorer.get_player().transform.parent == _instance)
 		{
 			point = (point + 1) % points.Length;
 			_state_machine.change_state(0, 0);

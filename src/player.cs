@@ -217,6 +217,13 @@ public class player : MonoBehaviour
 
 	public void show_shield()
 	{
+		if(_gamedata.plr_data.current_item == (int)ItemType.Itm_Lantern)
+			return;
+		
+		item it = _explorer.get_game().get_item(_gamedata.plr_data.current_item);
+		
+		if(attached_shield != null)
+			attached_shield.gameObject.SetActive(true);
 	}
 
 	public void hide_sword()

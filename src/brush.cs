@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// A breakable brush: the sword or a bomb cuts it, and it is gone.
+/// </summary>
+public class brush : MonoBehaviour {
+
+	public void destroy() {
+		if(!gameObject.activeSelf)
+			return;
+
+		gameObject.SetActive(false);
+		Debug.Log(gameObject.name + " cut");
+	}
+}

@@ -1,0 +1,79 @@
+using UnityEngine;
+
+/// <summary>
+/// A bullet: flies ahead from its launcher and hurts the hero; sent back (revert) it flies to the one who fired it
+/// and strikes an enemy it meets. It is gone at anything solid and after its range.
+/// </summary>
+public class bullet : MonoBehaviour {
+
+	public float speed = 6f;
+	public float range = 20f;
+	public float radius = 0.25f;
+	public float damage = 1f;
+	public float push_force = 3f;
+
+	private Transform launcher;
+	private Transform origin;
+	private float travelled = 0f;
+
+	// The previous launcher is kept as the target of a revert.
+	public void set_launcher(Transform t) {
+		origin = launcher;
+		launcher = t;
+	}
+
+	public void revert() {
+		if(origin == null)
+			return;
+
+		Vector3 d = origin.position - transform.position;
+		d.y = 0f;
+		transform.rotation = Quaternion.Euler(0f, Mathf.Atan2(d.x, d.z) * 180.0f/3.1415926535f, 0f);
+		travelled = 0f;
+		Debug.Log("bullet sent back");
+	}
+
+	void Update () {
+		float dt = game_data.Instance().life_time_delta;
+		if(dt <= 0f)
+			return;
+
+		transform.position += transform.forward * speed * dt;
+		travelled += speed * dt;
+
+		Collider[] cols = Physics.OverlapSphere(transform.position, radius);
+		for(int i = 0; i < cols.Length; i++) {
+			bool own = false;
+			for(Transform t = cols[i].transform; t != null; t = t.parent)
+				if(t == launcher)
+					own = true;
+			if(own)
+				continue;
+
+			player plr = cols[i].gameObject.GetComponent<player>();
+			if(plr != null) {
+				// A shield block reverts the bullet, which then flies on.
+				if(plr.hitme(damage, transform, transform.rotation.eulerAngles.y - plr.transform.rotation.eulerAngles.y, push_force))
+					return;
+				Destroy(gameObject);
+				return;
+			}
+
+			chasing_enemy enmy = cols[i].gameObject.GetComponent<chasing_enemy>();
+			if(enmy == null)
+			if(cols[i].transform.parent != null)
+				enmy = cols[i].transform.parent.gameObject.GetComponent<chasing_enemy>();
+
+			if(enmy != null)
+				enmy.hit(1, false);
+
+			if(enmy != null || !cols[i].isTrigger) {
+				Destroy(gameObject);
+				return;
+			}
+		}
+
+		if(travelled >= range)
+			Destroy(gameObject);
+	}
+}

@@ -5,5 +5,4 @@ public static class shop_scene {
 	public static Transform build() { throw new System.NotImplementedException(); }
 	public static void make_shop_items(Transform game) { throw new System.NotImplementedException(); }
 }
-public static class actions_scene { public static void build(hero_scene s) { } }
 public static class interactions_scene { public static void build(hero_scene s) { } }

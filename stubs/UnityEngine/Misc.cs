@@ -7,16 +7,16 @@ namespace UnityEngine
 {
 	public class AudioClip : Object { public float length; }
 
-	// Plays nothing.
+	// Plays nothing; the host can read the last one-shot clip.
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
+		public AudioClip clip, lastOneShot;
 		public float volume = 1f, pitch = 1f;
 		public bool loop, mute, playOnAwake = true;
 		public bool isPlaying { get { return false; } }
 		public void Play() { }
 		public void Stop() { }
-		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
+		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { lastOneShot = clip; }
 	}
 
 	public class AnimationClip : Object { public float length; }

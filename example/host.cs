@@ -56,10 +56,13 @@ public static class host {
 			frames(int.Parse(w[1]));
 			break;
 		case "hold":
-			KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
-			Input.SetKey(key, true);
+			// Keys joined by '+' are held together.
+			string[] keys = w[1].Split('+');
+			foreach(string k in keys)
+				Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), k, true), true);
 			frames(w.Length > 2 ? int.Parse(w[2]) : 1);
-			Input.SetKey(key, false);
+			foreach(string k in keys)
+				Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), k, true), false);
 			PlayerLoop.RunFrame();
 			break;
 		case "click":

@@ -7,7 +7,7 @@ using UnityEngine;
 public class arrow : MonoBehaviour {
 
 	public float speed = 12f;
-	public float range = 15f;
+	public float range = 20f;
 	public float radius = 0.25f;
 	public int damage = 1;
 

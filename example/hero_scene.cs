@@ -145,6 +145,7 @@ public class hero_scene {
 		h.prefab_item = slot_prefab("item", s.prefabs, 20).transform;
 		h.prefab_weapon = slot_prefab("weapon", s.prefabs, 10).transform;
 		GameObject col = ui("collectible", s.prefabs, 0, 0, 30, 30);
+		h.prefab_collectible = col.transform;
 		hud_collectible hc = col.AddComponent<hud_collectible>();
 		hc.image = button("itm", col.transform, 0, 0, null, 0, 0, 30).transform;
 		hc.info = ui("info", col.transform, 0, -20, 30, 10).transform;

@@ -27,8 +27,11 @@ public class explorer : MonoBehaviour {
 	float freeze_time = 0f;
 	float enter_time = 0f;
 
-	// Use this for initialization
-	void Start () {
+	bool started = false;
+
+	// Runs on the first update, once every other script of the scene has started.
+	void start () {
+		started = true;
 		_gamedata = game_data.Instance();
 		_gamedata._explorer = this;
 		_game = _gamedata._game;
@@ -235,6 +238,8 @@ public class explorer : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
+		if(!started)
+			start();
 		_gamedata.life_time_delta = Time.deltaTime;
 		if(freeze_time > 0f) {
 			freeze_time -= Time.deltaTime;

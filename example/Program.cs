@@ -7,7 +7,12 @@ public static class Program {
 	public static void Main(string[] args) {
 		host.start();
 		string line;
-		while((line = Console.ReadLine()) != null)
-			host.run(line);
+		while((line = Console.ReadLine()) != null) {
+			try {
+				host.run(line);
+			} catch(ArgumentException e) {
+				Console.WriteLine(e.Message);
+			}
+		}
 	}
 }

@@ -16,7 +16,7 @@ public class bomb : MonoBehaviour {
 
 	private bool held = false;
 	private bool falling = false;
-	private float timer = -1f;
+	private float timer;
 	private Vector3 hold;
 	private Vector3 velocity;
 
@@ -42,7 +42,7 @@ public class bomb : MonoBehaviour {
 
 	void Update () {
 		float dt = game_data.Instance().life_time_delta;
-		if(dt <= 0f || timer < 0f)
+		if(dt <= 0f)
 			return;
 
 		// Lifted from where it was taken to the carry point.
@@ -91,7 +91,6 @@ public class bomb : MonoBehaviour {
 		if(held)
 			_gamedata._explorer.get_player().bomb_exploded();
 
-		timer = -1f;
 		Destroy(gameObject);
 	}
 }

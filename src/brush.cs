@@ -6,9 +6,6 @@ using UnityEngine;
 public class brush : MonoBehaviour {
 
 	public void destroy() {
-		if(!gameObject.activeSelf)
-			return;
-
 		gameObject.SetActive(false);
 		Debug.Log(gameObject.name + " cut");
 	}

@@ -66,7 +66,7 @@ public class chasing_enemy : MonoBehaviour {
 	}
 
 	public bool hit(int dmg, bool from_player) {
-		if(health <= 0 || hurt > 0f)
+		if(hurt > 0f)
 			return false;
 
 		health -= dmg;

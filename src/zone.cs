@@ -37,14 +37,10 @@ public class zone : MonoBehaviour {
 		// The buried thing comes out a little above the spot that was dug, in the zone's room.
 		Transform t = Instantiate(buried, dig_position + new Vector3(0f, 0.5f, 0f), Quaternion.Euler(0f, 0f, 0f)) as Transform;
 		t.SetParent(transform.parent);
-		t.gameObject.SetActive(true);
 		Debug.Log("dug out " + buried.name);
 	}
 
 	public void dig(Vector3 p) {
-		if(_state_machine.get_state() != 0)
-			return;
-
 		dig_position = p;
 		_state_machine.change_state(1);
 	}

@@ -63,8 +63,6 @@ public class anim_extra_state_machine : StateMachineBehaviour {
 
 	void fire(AnimatorStateInfo st) {
 		float t = st.normalizedTime;
-		if(t < last_time)
-			last_time = -0.0001f;
 
 		if(crossed(hit_on, t) && HitCommand != null) {
 			hit = true;

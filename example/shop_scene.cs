@@ -188,7 +188,7 @@ public static class shop_scene {
 		Transform items = hero_scene.make("items", root, new Vector3(0.2f, 0, -1)).transform;
 		items.localScale = new Vector3(0.5f, 0.5f, 0.5f);
 		BoxCollider row = items.gameObject.AddComponent<BoxCollider>();
-		row.size = new Vector3(8, 0.6f, 0.4f);
+		row.size = new Vector3(8, 1.2f, 0.4f);
 		thing("selected", items, new Vector3(-0.4f, 0, -0.1f));
 
 		s.prefab_shop_env = thing("shop_env", prefabs, new Vector3(0, 0, 1)).transform;
@@ -222,7 +222,7 @@ public static class shop_scene {
 		shop_item ti = task.GetComponent<shop_item>();
 		ti.receiver = root;
 		ti.descriptor = new shop_item_descriptor { title = "Gem hunt", short_description = "Find 5 gems", long_description = "Find five gems on the islands, or skip the hunt for coins.",
-			coins_price = 50, completion = true, completion_done = 2, completion_tobedone = 5, completion_percentage = 0.4f, skippable = true };
+			sku_id = 100, coins_price = 50, completion = true, completion_done = 2, completion_tobedone = 5, completion_percentage = 0.4f, skippable = true };
 
 		hero_scene.make("ar_canvas", root, Vector3.zero).AddComponent<RectTransform>();
 		return root;

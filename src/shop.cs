@@ -207,6 +207,16 @@ public class shop : MonoBehaviour {
 		si.descriptor.bought_update = true;
 	}
 	
+	// A skippable task's skip button: its coins price completes the task.
+	public void button_skip(Transform caller) {
+		shop_item si = caller.GetComponent<shop_item>();
+		int[] count = _gamedata.plr_data.collectibles_count;
+		if(count[(int)ItemType.ITEM_COIN] >= si.descriptor.coins_price) {
+			count[(int)ItemType.ITEM_COIN] -= (int)si.descriptor.coins_price;
+			si.skip_off();
+		}
+	}
+	
 	public void button_set(int _id) {
 		assign_current_id(_id);
 		set_indices();

@@ -60,7 +60,7 @@ public static class shop_scene {
 		actor_shop_items si = game.GetComponent<actor_shop_items>() ?? game.gameObject.AddComponent<actor_shop_items>();
 
 		string[] armours = { "Tunic", "Chain mail", "Wing mail" };
-		float[] armour_prices = { 0, 300, 900 };
+		float[] armour_prices = { 0, 3, 9 };
 		si.armours = new Transform[armours.Length];
 		for(int i = 0; i < armours.Length; i++) {
 			actor_armour a = thing("armour_" + i, goods, Vector3.zero).AddComponent<actor_armour>();
@@ -70,7 +70,7 @@ public static class shop_scene {
 		}
 
 		string[] shields = { "Wooden shield", "Iron shield", "Magic shield" };
-		float[] shield_prices = { 0, 400, 1000 };
+		float[] shield_prices = { 0, 4, 10 };
 		si.shields = new Transform[shields.Length];
 		for(int i = 0; i < shields.Length; i++) {
 			actor_shield s = thing("shield_" + i, goods, Vector3.zero).AddComponent<actor_shield>();
@@ -82,7 +82,7 @@ public static class shop_scene {
 		}
 
 		string[] weapons = { "Short sword", "Long sword", "Fire sword" };
-		float[] weapon_prices = { 0, 500, 1200 };
+		float[] weapon_prices = { 0, 5, 12 };
 		si.weapons = new Transform[weapons.Length];
 		for(int i = 0; i < weapons.Length; i++) {
 			actor_weapon w = thing("weapon_" + i, goods, Vector3.zero).AddComponent<actor_weapon>();
@@ -101,7 +101,7 @@ public static class shop_scene {
 			c.skins = new Transform[armours.Length];
 			for(int k = 0; k < armours.Length; k++)
 				c.skins[k] = model("skin_" + i + "_" + k, c.transform, shields.Length, weapons.Length, false);
-			c.shop_item = card(i == 0 ? 0 : 6 + i, characters[i], "character", i * 800);
+			c.shop_item = card(i == 0 ? 0 : 6 + i, characters[i], "character", i * 8);
 			si.characters[i] = c.transform;
 		}
 	}
@@ -131,7 +131,7 @@ public static class shop_scene {
 		int[] fn = { 101, 101, 102, 100, 100, 103, 103 };
 		string[] names = { "buy", "buy_short", "set_short", "get", "get_short", "skip", "skip_short" };
 		for(int i = 0; i < names.Length; i++)
-			hero_scene.button(names[i], t, 140, names[i].Contains("short") ? -40 : -100, null, fn[i], 0, 40);
+			hero_scene.button(names[i], t, 140, names[i].Contains("short") ? -40 : -75, null, fn[i], 0, 40);
 		hero_scene.button("info", t, 180, 55, null, 10000, 0, 20);
 		Transform completion = hero_scene.ui("completion", t, -40, 15, 200, 20).transform;
 		hero_scene.ui("timer", completion, 0, 0, 200, 10).AddComponent<Image>();
@@ -164,12 +164,13 @@ public static class shop_scene {
 		string[] abc = { "a", "b", "c" };
 		for(int i = 0; i < 3; i++) {
 			hero_scene.button("buy_short_" + abc[i], buttons, -40, 40 - i * 40, g.transform, 200 + i, i, 36);
-			hero_scene.text("coins_price_" + abc[i], buttons, 40, 40 - i * 40).text = (100 * (i + 1) * (i + 1)).ToString();
+			hero_scene.text("coins_price_" + abc[i], buttons, 40, 40 - i * 40).text = (new int[] { 2, 5, 10 })[i].ToString();
 		}
 	}
 
 	// The shop screen under one root: the stand "_man_", the row "items" (scale 0.5: a slot is 0.2 wide), the canvas at
-	// the screen's centre, and the camera at (0, 0.5, -2.5) looking along +z.
+	// the screen's centre, and the camera at (0, 0.5, -2.5) looking along +z. On screen the chosen slot rests at x 640,
+	// slots are 80 px apart; the row is dragged at y 50 and its owned markers are tapped at y 98.
 	public static Transform build() {
 		Transform root = hero_scene.make("shop", null, Vector3.zero).transform;
 		Transform prefabs = hero_scene.make("prefabs", root, Vector3.zero).transform;
@@ -185,16 +186,16 @@ public static class shop_scene {
 		cam.SetActive(false);
 
 		hero_scene.make("_man_", root, Vector3.zero);
-		Transform items = hero_scene.make("items", root, new Vector3(0.2f, 0, -1)).transform;
+		Transform items = hero_scene.make("items", root, new Vector3(0.2f, -0.15f, -1)).transform;
 		items.localScale = new Vector3(0.5f, 0.5f, 0.5f);
 		BoxCollider row = items.gameObject.AddComponent<BoxCollider>();
-		row.size = new Vector3(8, 1.2f, 0.4f);
+		row.size = new Vector3(2, 0.6f, 0.4f);
 		thing("selected", items, new Vector3(-0.4f, 0, -0.1f));
 
 		s.prefab_shop_env = thing("shop_env", prefabs, new Vector3(0, 0, 1)).transform;
 		s.item_shadow_prefab = thing("item_shadow", prefabs, Vector3.zero).transform;
 		GameObject gray = thing("item_current_gray", prefabs, Vector3.zero);
-		gray.AddComponent<SphereCollider>().radius = 0.15f;
+		gray.AddComponent<SphereCollider>().radius = 0.1f;
 		gray.AddComponent<gray_id>();
 		s.item_current_gray_prefab = gray.transform;
 		s.prefab_shop_item = card_prefab(prefabs);
@@ -218,11 +219,11 @@ public static class shop_scene {
 		// a task card that unfolds to its long text and can be skipped
 		Transform task = Object.Instantiate(s.prefab_shop_item, canvas);
 		task.name = "task";
-		task.GetComponent<RectTransform>().anchoredPosition = new Vector2(420, -150);
+		task.GetComponent<RectTransform>().anchoredPosition = new Vector2(420, 0);
 		shop_item ti = task.GetComponent<shop_item>();
 		ti.receiver = root;
 		ti.descriptor = new shop_item_descriptor { title = "Gem hunt", short_description = "Find 5 gems", long_description = "Find five gems on the islands, or skip the hunt for coins.",
-			sku_id = 100, coins_price = 50, completion = true, completion_done = 2, completion_tobedone = 5, completion_percentage = 0.4f, skippable = true };
+			sku_id = 100, coins_price = 2, completion = true, completion_done = 2, completion_tobedone = 5, completion_percentage = 0.4f, skippable = true };
 
 		hero_scene.make("ar_canvas", root, Vector3.zero).AddComponent<RectTransform>();
 		return root;

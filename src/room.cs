@@ -48,9 +48,9 @@ public class room : MonoBehaviour {
 
 	// Tidies the room being left: what was thrown, dropped or shot in it goes.
 	public void clean() {
-		foreach(bomb b in GetComponentsInChildren<bomb>())
+		foreach(bomb b in FindObjectsOfType<bomb>())
 			Destroy(b.gameObject);
-		foreach(arrow a in GetComponentsInChildren<arrow>())
+		foreach(arrow a in FindObjectsOfType<arrow>())
 			Destroy(a.gameObject);
 	}
 }

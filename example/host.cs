@@ -56,7 +56,7 @@ public static class host {
 			frames(int.Parse(w[1]));
 			break;
 		case "hold":
-			// Keys joined by '+' are held together, e.g. "hold A+Space 1".
+			// Keys joined by '+' are held together.
 			string[] keys = w[1].Split('+');
 			foreach(string k in keys)
 				Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), k, true), true);

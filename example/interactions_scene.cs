@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The hero's interactions in the scene, west of the start (x from -4 to -18), each on its own row:
-/// room_a: gate (z 16), chest (12), old man (8), block (4), pot (0), sign (-4), guard (-8), coin, gem and stair (-12),
+/// room_a: sealed gate (z 16), chest (12), old man (8), block (4), pot (0), sign (-4), guard (-8), coin, gem and stair (-12),
 /// door to room_b (-16). room_b: doors at x -8 facing east: walk-through (0), click (4), key (8), boss key (12),
 /// stair (-4), to the other island (-8). room_c: stair back to island one (0), platform (4), falling ground (-4).
 /// </summary>
@@ -56,7 +56,7 @@ public static class interactions_scene {
 		Transform a = s.room_a, b = s.room_b, c = s.room_c;
 
 		// room_a
-		dungeon_object gate = make_object("gate", a, new Vector3(-6, 0, 16), object_info.ObjectType.interactive);
+		dungeon_object gate = make_object("sealed_gate", a, new Vector3(-6, 0, 16), object_info.ObjectType.interactive);
 		box("body", gate.transform, Vector3.zero, new Vector3(0, 1, 0), new Vector3(0.6f, 2, 0.6f), false);
 		gate.need_key = _keys.door_open;
 		gate.on_interact_fail_dialog = "dlg_gate_fail";

@@ -133,7 +133,7 @@ public class interactions_tests {
 
 	[Fact]
 	public void the_boss_door_opens_with_its_key_and_releases_the_gate() {
-		dungeon_object gate = in_room<dungeon_object>(host.scene.room_a, "gate");
+		dungeon_object gate = in_room<dungeon_object>(host.scene.room_a, "sealed_gate");
 		run("hold W 120", "hold A 50", "hold Space 1", "frames 40");
 		Assert.Equal("A sealed gate.", said);
 		run("hold Space 1", "frames 60", "hold Space 1", "frames 20");

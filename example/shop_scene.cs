@@ -7,8 +7,8 @@ using UnityEngine.UI;
 /// goods on the "game" object (parameters' actor_shop_items), whose character skins are also the hero's models.
 /// </summary>
 public static class shop_scene {
-	static readonly string[] loops = { "Idle", "IdleLamp", "IdleCarry", "Push", "Push_Idle", "Falling", "Shield", "Bow", "shop_armour", "shop_naked" };
-	static readonly string[] once = { "Sword1", "Sword2", "Shovel", "Launch", "Collect", "Die", "Punch", "shop_shield", "shop_sword" };
+	static readonly string[] loops = { "Idle", "IdleLamp", "IdleCarry", "Push_Idle", "Falling", "Shield", "Bow", "shop_armour", "shop_naked" };
+	static readonly string[] once = { "Sword1", "Sword2", "Shovel", "Launch", "Collect", "Die", "Punch", "Push", "shop_shield", "shop_sword" };
 
 	static shop_item_descriptor card(int sku, string title, string text, float coins) {
 		shop_item_descriptor d = new shop_item_descriptor();

@@ -82,6 +82,8 @@ public class interactions_tests {
 		run("frames 20");
 		near(new Vector3(-8, 0.5f, 4), host.scene.room_a.Find("block").position);
 		Assert.Equal(-7f, hero.position.x, 0);
+		run("hold D 10");
+		Assert.True(hero.position.x > -6f);
 	}
 
 	[Fact]

@@ -3,19 +3,12 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-[Collection("scene")]
-public class actions_tests : IDisposable {
-	game_data gd;
+public class actions_tests : scene_test, IDisposable {
 	player hero;
 	StringWriter log = new StringWriter();
 
 	public actions_tests() {
-		PlayerPrefs.path = Path.GetTempFileName();
-		PlayerLoop.Reset();
-		game_data.reset();
 		PlayerLoop.output = log;
-		host.start();
-		gd = game_data.Instance();
 		hero = host.scene.hero.GetComponent<player>();
 	}
 

@@ -1,25 +1,9 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-[Collection("scene")]
-public class hud_tests {
-	game_data gd;
-
-	public hud_tests() {
-		PlayerPrefs.path = Path.GetTempFileName();
-		restart();
-	}
-
-	void restart() {
-		PlayerLoop.Reset();
-		game_data.reset();
-		host.start();
-		gd = game_data.Instance();
-	}
-
+public class hud_tests : scene_test {
 	Transform hud { get { return host.scene.hud; } }
 
 	T at<T>(string path) where T : Component {

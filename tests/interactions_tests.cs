@@ -1,24 +1,8 @@
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-[Collection("scene")]
-public class interactions_tests {
-	game_data gd;
-
-	public interactions_tests() {
-		PlayerPrefs.path = Path.GetTempFileName();
-		restart();
-	}
-
-	void restart() {
-		PlayerLoop.Reset();
-		game_data.reset();
-		host.start();
-		gd = game_data.Instance();
-	}
-
+public class interactions_tests : scene_test {
 	void run(params string[] lines) {
 		foreach(string l in lines)
 			host.run(l);

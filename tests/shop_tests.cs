@@ -1,26 +1,10 @@
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-[Collection("scene")]
-public class shop_tests {
-	game_data gd;
-
+public class shop_tests : scene_test {
 	// The row rests with its chosen slot at x 640, slots 80 px apart: drag it at y 50, tap its markers at y 98.
 	const string next_item = "drag 640 50 580 50 3";
-
-	public shop_tests() {
-		PlayerPrefs.path = Path.GetTempFileName();
-		restart();
-	}
-
-	void restart() {
-		PlayerLoop.Reset();
-		game_data.reset();
-		host.start();
-		gd = game_data.Instance();
-	}
 
 	void run(params string[] lines) {
 		foreach(string l in lines) {

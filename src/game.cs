@@ -9,12 +9,6 @@ public class game : MonoBehaviour {
 
 	item[] items;
 	AudioSource audio_source;
-	game_data _gamedata;
-
-	// Use this for initialization
-	void Start () {
-		_gamedata = game_data.Instance();
-	}
 
 	public parameters get_parms() {
 		return gameObject.GetComponent<parameters>();

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -18,23 +19,30 @@ public class arrow : MonoBehaviour {
 		launcher = t;
 	}
 
-	void Update () {
+	// Moves a shot ahead for the frame's game time and gives what it meets, less its launcher; nothing while frozen.
+	public static List<Collider> fly(Transform shot, Transform launcher, float speed, float radius, ref float travelled) {
+		List<Collider> met = new List<Collider>();
 		float dt = game_data.Instance().life_time_delta;
 		if(dt <= 0f)
-			return;
+			return met;
 
-		transform.position += transform.forward * speed * dt;
+		shot.position += shot.forward * speed * dt;
 		travelled += speed * dt;
 
-		Collider[] cols = Physics.OverlapSphere(transform.position, radius);
-		for(int i = 0; i < cols.Length; i++) {
+		foreach(Collider c in Physics.OverlapSphere(shot.position, radius)) {
 			bool own = false;
-			for(Transform t = cols[i].transform; t != null; t = t.parent)
+			for(Transform t = c.transform; t != null; t = t.parent)
 				if(t == launcher)
 					own = true;
-			if(own)
-				continue;
+			if(!own)
+				met.Add(c);
+		}
+		return met;
+	}
 
+	void Update () {
+		List<Collider> cols = fly(transform, launcher, speed, radius, ref travelled);
+		for(int i = 0; i < cols.Count; i++) {
 			chasing_enemy enmy = cols[i].gameObject.GetComponent<chasing_enemy>();
 			if(enmy == null)
 			if(cols[i].transform.parent != null)

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -34,22 +35,8 @@ public class bullet : MonoBehaviour {
 	}
 
 	void Update () {
-		float dt = game_data.Instance().life_time_delta;
-		if(dt <= 0f)
-			return;
-
-		transform.position += transform.forward * speed * dt;
-		travelled += speed * dt;
-
-		Collider[] cols = Physics.OverlapSphere(transform.position, radius);
-		for(int i = 0; i < cols.Length; i++) {
-			bool own = false;
-			for(Transform t = cols[i].transform; t != null; t = t.parent)
-				if(t == launcher)
-					own = true;
-			if(own)
-				continue;
-
+		List<Collider> cols = arrow.fly(transform, launcher, speed, radius, ref travelled);
+		for(int i = 0; i < cols.Count; i++) {
 			player plr = cols[i].gameObject.GetComponent<player>();
 			if(plr != null) {
 				// A shield block reverts the bullet, which then flies on.

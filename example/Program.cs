@@ -10,8 +10,8 @@ public static class Program {
 		while((line = Console.ReadLine()) != null) {
 			try {
 				host.run(line);
-			} catch(ArgumentException e) {
-				Console.WriteLine(e.Message);
+			} catch(Exception e) when(e is ArgumentException || e is FormatException || e is IndexOutOfRangeException) {
+				Console.WriteLine(line + ": " + e.Message);
 			}
 		}
 	}

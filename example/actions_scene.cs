@@ -115,7 +115,18 @@ public static class actions_scene {
 		p.attached_sword_rest = hero_scene.make("sword_rest", s.hero, new Vector3(0, 1.2f, -0.3f)).transform;
 		p.attached_shield = hero_scene.make("hand", s.hero, new Vector3(-0.3f, 0.8f, 0.2f)).transform;
 		p.prefab_shovel_particle = hero_scene.make("shovel_dirt", s.prefabs, Vector3.zero).transform;
-		p.prefab_shovel_sparkles = hero_scene.make("shovel_sparkles", s.prefabs, Vector3.zero).transform;
+		// the sparkles of a dig outside a shovel zone: a timeline that loops every 20 frames, a spark and a sound at
+		// frame 0, another at frame 10
+		GameObject spark = hero_scene.make("spark", s.prefabs, Vector3.zero);
+		spark.AddComponent<efx_watch>().life = 0.3f;
+		GameObject sparkles = hero_scene.make("shovel_sparkles", s.prefabs, Vector3.zero);
+		simple_efx efx = sparkles.AddComponent<simple_efx>();
+		efx.events = new efx_event[] {
+			new efx_event { frame = 0, prefab = spark.transform, sound = clip("snd_sparkle") },
+			new efx_event { frame = 10, prefab = spark.transform, sound = clip("snd_twinkle") } };
+		efx.frames = 20;
+		sparkles.AddComponent<efx_watch>().life = 1.9f;
+		p.prefab_shovel_sparkles = sparkles.transform;
 		foreach(Transform c in s.game.GetComponent<actor_shop_items>().characters)
 			foreach(Transform skin in c.GetComponent<actor_character>().skins)
 				animator_events(skin.GetComponent<Animator>());

@@ -128,7 +128,7 @@ public class hero_scene {
 		actions_scene.build(s);
 		interactions_scene.build(s);
 
-		// Added last, so the HUD and the hero have started when the explorer's start sets them up.
+		// The explorer sets up the HUD and the hero on its first update, once every script has started.
 		explorer ex = s.explorer.gameObject.AddComponent<explorer>();
 		ex.islands = s.islands;
 		ex.dialog_text = text("dialog", s.hud, 0, -250);
@@ -216,5 +216,13 @@ public class hero_scene {
 		h.dbg_collectibles = ui("dbg_collectibles", s.hud, -100, 250).transform;
 		h.dbg_jumps = ui("dbg_jumps", s.hud, 250, 250).transform;
 		h.dbg_save = button("dbg_save", s.hud, 500, 330, s.hud, 3, 0, 30).transform;
+
+		// platform objects: platform_specific keeps only the one marked android
+		GameObject android = ui("android_only", s.hud, 400, -330, 200, 30);
+		android.AddComponent<platform_specific>().android = true;
+		text("text", android.transform, 0, 0).text = "android build";
+		GameObject pc = ui("pc_only", s.hud, 400, -300, 200, 30);
+		pc.AddComponent<platform_specific>().pc = true;
+		text("text", pc.transform, 0, 0).text = "pc build";
 	}
 }

@@ -57,12 +57,14 @@ public static class host {
 			break;
 		case "hold":
 			// Keys joined by '+' are held together.
-			string[] keys = w[1].Split('+');
-			foreach(string k in keys)
-				Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), k, true), true);
-			frames(w.Length > 2 ? int.Parse(w[2]) : 1);
-			foreach(string k in keys)
-				Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), k, true), false);
+			// A mistyped key or count is reported before any key goes down.
+			KeyCode[] keys = Array.ConvertAll(w[1].Split('+'), k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true));
+			int count = w.Length > 2 ? int.Parse(w[2]) : 1;
+			foreach(KeyCode k in keys)
+				Input.SetKey(k, true);
+			frames(count);
+			foreach(KeyCode k in keys)
+				Input.SetKey(k, false);
 			PlayerLoop.RunFrame();
 			break;
 		case "click":

@@ -56,13 +56,16 @@ public class moveable_block : MonoBehaviour {
 		if(!pushing)
 			return;
 
-		time					+= game_data.Instance().life_time_delta;
-		transform.position		= from + dir * step * Mathf.Min(time / push_time, 1f);
-
+		// The push ends a frame after the block arrives, so the hero, who reads the offset
+		// before or after this update, follows it the whole step.
 		if(time >= push_time)
 		{
 			pushing = false;
 			Debug.Log(name + " pushed to " + transform.position);
+			return;
 		}
+
+		time					+= game_data.Instance().life_time_delta;
+		transform.position		= from + dir * step * Mathf.Min(time / push_time, 1f);
 	}
 }

@@ -1,14 +1,19 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
 
 [Collection("scene")]
-public class engine_jobs_tests {
+public class engine_jobs_tests : IDisposable {
 	public engine_jobs_tests() {
 		PlayerPrefs.path = Path.GetTempFileName();
 		PlayerLoop.Reset();
 		game_data.reset();
+	}
+
+	public void Dispose() {
+		PlayerLoop.output = Console.Out;
 	}
 
 	[Fact]
@@ -53,43 +58,36 @@ public class engine_jobs_tests {
 	}
 
 	[Fact]
-	public void effect_timeline_spawns_at_its_frame_loops_and_stops_while_frozen() {
-		GameObject prefabs = new GameObject("prefabs");
-		prefabs.SetActive(false);
-		GameObject prefab = new GameObject("spark");
-		prefab.transform.SetParent(prefabs.transform);
-		simple_efx efx = new GameObject("efx").AddComponent<simple_efx>();
-		efx.events = new efx_event[] { new efx_event { frame = 3, prefab = prefab.transform } };
-		efx.frames = 6;
+	public void the_shovels_sparkles_fire_their_events_loop_and_stop_while_frozen() {
+		StringWriter log = new StringWriter();
+		PlayerLoop.output = log;
+		host.start();
 		game_data gd = game_data.Instance();
+		gd._explorer.set_key(_keys.item_shovel, true, false);
+		gd._explorer.button_click(new int[] { 10, (int)ItemType.Itm_Shovel });
+		host.run("hold E 1");
+		int count(string what) { return log.ToString().Split(what).Length - 1; }
+		for(int i = 0; i < 30 && count("plays") == 0; i++)
+			host.frames(1);
 
-		int sparks() { return Object.FindObjectsOfType<Transform>().Length - 1; }
-		gd.life_time_delta = 0f;
-		for(int i = 0; i < 10; i++)
-			PlayerLoop.RunFrame();
-		Assert.Equal(0, sparks());
-
-		gd.life_time_delta = 1f / 30f;
-		for(int i = 0; i < 3; i++)
-			PlayerLoop.RunFrame();
-		Assert.Equal(0, sparks());
-		PlayerLoop.RunFrame();
-		PlayerLoop.RunFrame();
-		Assert.Equal(1, sparks());
-		for(int i = 0; i < 6; i++)
-			PlayerLoop.RunFrame();
-		Assert.Equal(2, sparks());
+		Assert.Equal(1, count("plays snd_sparkle"));
+		host.frames(10);
+		Assert.Equal(1, count("plays snd_twinkle"));
+		host.frames(10);
+		Assert.Equal(2, count("plays snd_sparkle"));
+		Assert.Equal(2, count("spark(Clone) spawned"));
+		gd._explorer.freeze(1f);
+		host.frames(30);
+		Assert.Equal(1, count("plays snd_twinkle"));
+		host.frames(11);
+		Assert.Equal(2, count("plays snd_twinkle"));
 	}
 
 	[Fact]
-	public void platform_object_is_removed_unless_android() {
-		GameObject pc = new GameObject("pc_only");
-		pc.AddComponent<platform_specific>().pc = true;
-		GameObject android = new GameObject("android_only");
-		android.AddComponent<platform_specific>().android = true;
-		PlayerLoop.RunFrame();
-		PlayerLoop.RunFrame();
-		Assert.False(pc);
-		Assert.True(android);
+	public void only_the_android_platform_object_stays() {
+		host.start();
+		host.frames(1);
+		Assert.True(host.scene.hud.Find("android_only"));
+		Assert.Null(host.scene.hud.Find("pc_only"));
 	}
 }

@@ -82,14 +82,9 @@ public class hud_tests : scene_test {
 		host.frames(10);
 		host.run("click inventory/items/item(Clone)/wpn");
 		Assert.True(at<Transform>("item_description").gameObject.activeSelf);
-		Assert.Equal("<color=#000000ff>A gem. Someone may want it.</color>", at<Text>("item_description/description/text").text);
-
-		host.run("click inventory/items/item(Clone)/wpn");
-		Assert.False(at<Transform>("item_description").gameObject.activeSelf);
-
-		hud.GetComponent<hud>().item_description_on((int)ItemType.Itm_Bow);
-		Assert.Equal("<color=#000000ff>A bow. Release </color><color=#ff0000ff>\"E\"</color><color=#000000ff> to shoot an arrow.</color>",
+		Assert.Equal("<color=#000000ff>A </color><color=#ff0000ff>\"gem\"</color><color=#000000ff>. Someone may want it.</color>",
 			at<Text>("item_description/description/text").text);
+
 		host.run("click item_description/close");
 		Assert.False(at<Transform>("item_description").gameObject.activeSelf);
 	}

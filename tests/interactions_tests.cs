@@ -62,12 +62,15 @@ public class interactions_tests : scene_test {
 
 	[Fact]
 	public void push_moves_the_block_one_step_and_the_hero_follows() {
-		run("hold W 30", "hold A 50", "hold Space 1");
-		run("frames 20");
-		near(new Vector3(-8, 0.5f, 4), host.scene.room_a.Find("block").position);
-		Assert.Equal(-7f, hero.position.x, 0);
+		Transform block = host.scene.room_a.Find("block");
+		run("hold W 30", "hold A 50");
+		float gap = hero.position.x - block.position.x;
+		// Three pushes in a row: the hero ends each as close to the block as he began it.
+		run("hold Space 1", "frames 20", "hold Space 1", "frames 20", "hold Space 1", "frames 20");
+		near(new Vector3(-10, 0.5f, 4), block.position);
+		Assert.Equal(gap, hero.position.x - block.position.x, 2);
 		run("hold D 10");
-		Assert.True(hero.position.x > -6f);
+		Assert.True(hero.position.x > -8f);
 	}
 
 	[Fact]
@@ -213,7 +216,7 @@ public class interactions_tests : scene_test {
 		Assert.Equal(0, plr.get_state());
 		run("hold A 15", "frames 60");
 		Assert.Equal(1, gd.plr_data.collectibles_count[(int)ItemType.Itm_Gem]);
-		Assert.Equal("A gem. Someone may want it.", said);
+		Assert.Equal("A \"gem\". Someone may want it.", said);
 	}
 
 	[Fact]

@@ -103,9 +103,7 @@ namespace UnityEngine
 		}
 
 		public void SetFloat(string name, float value) { parms[name] = value; }
-		public float GetFloat(string name) { float v; parms.TryGetValue(name, out v); return v; }
 		public void SetBool(string name, bool value) { parms[name] = value ? 1f : 0f; }
-		public bool GetBool(string name) { return GetFloat(name) != 0f; }
 
 		AnimatorStateInfo info(anim_state s, float t)
 		{

@@ -6,7 +6,6 @@ namespace UnityEngine
 {
 	public class PhysicMaterial : Object
 	{
-		public PhysicMaterial() : this("") { }
 		public PhysicMaterial(string name) { this.name = name ?? ""; }
 	}
 
@@ -24,7 +23,6 @@ namespace UnityEngine
 
 		public PhysicMaterial material {
 			get { return sharedMaterial ?? (sharedMaterial = new PhysicMaterial("")); }
-			set { sharedMaterial = value; }
 		}
 
 		internal bool live { get { return this && enabled && gameObject.activeInHierarchy; } }
@@ -108,22 +106,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center;
-		public float radius = 0.5f, height = 2f;
-		public int direction = 1;
-
-		internal override void seg(out Vector3 a, out Vector3 b, out float r)
-		{
-			Vector3 s = transform.lossyScale, axis = Vector3.zero;
-			axis[direction] = 1f;
-			r = radius * max_abs(s[(direction + 1) % 3], s[(direction + 2) % 3]);
-			Vector3 c = transform.TransformPoint(center), w = transform.rotation * axis * MathF.Max(height * MathF.Abs(s[direction]) * 0.5f - r, 0f);
-			a = c - w; b = c + w;
-		}
-	}
-
 	public class BoxCollider : Collider
 	{
 		public Vector3 center;
@@ -187,7 +169,6 @@ namespace UnityEngine
 		public Collider collider;
 		public Vector3 point, normal, moveDirection;
 		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 	}
 
 	// An upright capsule; walls block it, it steps onto tops up to stepOffset above its feet and stands on them.

@@ -38,10 +38,8 @@ namespace UnityEngine
 		}
 		public static bool GetKey(KeyCode key) { return is_held(key, true); }
 		public static bool GetKeyDown(KeyCode key) { return is_held(key, true) && !is_held(key, false); }
-		public static bool GetKeyUp(KeyCode key) { return !is_held(key, true) && is_held(key, false); }
 		public static bool GetMouseButton(int button) { return mouse[button]; }
 		public static bool GetMouseButtonDown(int button) { return mouse[button] && !mouse_before[button]; }
-		public static bool GetMouseButtonUp(int button) { return !mouse[button] && mouse_before[button]; }
 		public static float GetAxis(string axisName) { float v; axes.TryGetValue(axisName, out v); return v; }
 
 		internal static void end_frame() { before = new HashSet<KeyCode>(held); Array.Copy(mouse, mouse_before, mouse.Length); }
@@ -100,14 +98,7 @@ namespace UnityEngine
 			File.WriteAllText(path, b.ToString(), new UTF8Encoding(false));
 		}
 
-		public static int GetInt(string key, int defaultValue = 0) { object v; return all().TryGetValue(key, out v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0f) { object v; return all().TryGetValue(key, out v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { object v; return all().TryGetValue(key, out v) && v is string s ? s : defaultValue; }
-		public static void SetInt(string key, int value) { all()[key] = value; }
-		public static void SetFloat(string key, float value) { all()[key] = value; }
 		public static void SetString(string key, string value) { all()[key] = value; }
-		public static bool HasKey(string key) { return all().ContainsKey(key); }
-		public static void DeleteKey(string key) { all().Remove(key); }
-		public static void DeleteAll() { all().Clear(); }
 	}
 }

@@ -5,21 +5,18 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class AudioClip : Object { public float length; }
+	public class AudioClip : Object { }
 
 	// Plays nothing; the host can read the last one-shot clip.
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip, lastOneShot;
+		public AudioClip lastOneShot;
 		public float volume = 1f, pitch = 1f;
-		public bool loop, mute, playOnAwake = true;
-		public bool isPlaying { get { return false; } }
-		public void Play() { }
-		public void Stop() { }
+		public bool loop;
 		public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { lastOneShot = clip; }
 	}
 
-	public class AnimationClip : Object { public float length; }
+	public class AnimationClip : Object { }
 
 	[Serializable]
 	public class AnimationState
@@ -28,22 +25,14 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public float speed = 1f, time;
 		public bool enabled;
-		public float length { get { return clip ? clip.length : 0f; } }
 	}
 
 	// Legacy animation: named clip states; the playing one's time runs with its speed.
 	public class Animation : Behaviour, IEnumerable
 	{
-		public AnimationClip clip;
 		[SerializeField] List<AnimationState> states = new List<AnimationState>();
 
 		public AnimationState this[string name] { get { return states.Find(s => s.name == name); } }
-		public bool isPlaying { get { return states.Exists(s => s.enabled); } }
-		public void AddClip(AnimationClip clip, string newName)
-		{
-			states.Add(new AnimationState { name = newName, clip = clip });
-			if(this.clip == null) this.clip = clip;
-		}
 		public AnimationClip GetClip(string name) { AnimationState s = this[name]; return s == null ? null : s.clip; }
 		public bool Play(string animation)
 		{
@@ -66,9 +55,7 @@ namespace UnityEngine
 	// One plain perspective projection onto Screen.width x Screen.height.
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f;
-
-		public static Camera main { get { return Array.Find(FindObjectsOfType<Camera>(), c => c.enabled); } }
+		public float fieldOfView = 60f, nearClipPlane = 0.3f;
 
 		float focal { get { return Screen.height * 0.5f / Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); } }
 
@@ -92,8 +79,6 @@ namespace UnityEngine
 
 	public class Canvas : Behaviour { }
 	public class Sprite : Object { }
-	public class Texture : Object { public int width, height; }
-	public class Texture2D : Texture { public Texture2D(int width, int height) { this.width = width; this.height = height; } }
 
 	public class Shader : Object
 	{
@@ -107,9 +92,7 @@ namespace UnityEngine
 
 		public Material(Shader shader) { this.shader = shader; }
 		public Material(Material source) { name = source.name; shader = source.shader; colors = new Dictionary<string, Color>(source.colors); }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public void SetColor(string name, Color value) { colors[name] = value; }
-		public Color GetColor(string name) { Color c; return colors.TryGetValue(name, out c) ? c : Color.white; }
 	}
 
 	public class Renderer : Component
@@ -124,24 +107,15 @@ namespace UnityEngine
 				if(sharedMaterial != null && !ReferenceEquals(instance, sharedMaterial)) instance = sharedMaterial = new Material(sharedMaterial);
 				return sharedMaterial;
 			}
-			set { instance = sharedMaterial = value; }
 		}
 	}
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { }
 
-	public class Light : Behaviour
-	{
-		public Color color = Color.white;
-		public float intensity = 1f, range = 10f;
-	}
-
 	public static class Random
 	{
 		static System.Random rng = new System.Random(0);
 		public static float value { get { return (float)rng.NextDouble(); } }
-		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
-		public static int Range(int min, int max) { return max > min ? rng.Next(min, max) : min; }
 		internal static void reset() { rng = new System.Random(0); }
 	}
 }

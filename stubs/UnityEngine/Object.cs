@@ -21,11 +21,9 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public override bool Equals(object o) { return ReferenceEquals(this, o); }
 		public override int GetHashCode() { return RuntimeHelpers.GetHashCode(this); }
-		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		// Takes effect at the end of the frame (after t seconds).
 		public static void Destroy(Object obj, float t = 0f) { if(!dead(obj)) pending.Add((obj, Time.time + t)); }
-		public static void DestroyImmediate(Object obj) { if(!dead(obj)) obj.destroy_now(); }
 		internal virtual void destroy_now() { destroyed = true; }
 
 		internal static void flush_destroys()
@@ -38,8 +36,6 @@ namespace UnityEngine
 				}
 		}
 
-		public static T FindObjectOfType<T>() where T : Object { T[] a = FindObjectsOfType<T>(); return a.Length > 0 ? a[0] : null; }
-
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			List<T> l = new List<T>();
@@ -51,10 +47,8 @@ namespace UnityEngine
 			return l.ToArray();
 		}
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)clone(original, null, false, Vector3.zero, Quaternion.identity); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)clone(original, parent, false, Vector3.zero, Quaternion.identity); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)clone(original, null, true, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)clone(original, parent, true, position, rotation); }
 
 		static Object clone(Object original, Transform parent, bool place, Vector3 pos, Quaternion rot)
 		{
@@ -169,8 +163,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() { foreach(Component c in components) if(c is T t) return t; return default(T); }
-		public Component GetComponent(Type type) { foreach(Component c in components) if(type.IsInstanceOfType(c)) return c; return null; }
-		public T[] GetComponents<T>() { List<T> l = new List<T>(); foreach(Component c in components) if(c is T t) l.Add(t); return l.ToArray(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { T[] a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default(T); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
@@ -194,8 +186,6 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
-			foreach(RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach(Type rt in r.types) if(GetComponent(rt) == null) AddComponent(rt);
 			Component c = add(type);
 			if(c is MonoBehaviour b && activeInHierarchy) b.awake();
 			return c;
@@ -252,8 +242,6 @@ namespace UnityEngine
 		public override string name { get { return m_go.name; } set { m_go.name = value; } }
 
 		public T GetComponent<T>() { return m_go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_go.GetComponent(type); }
-		public T[] GetComponents<T>() { return m_go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return m_go.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_go.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>(bool includeInactive = false) { return m_go.GetComponentInParent<T>(includeInactive); }
@@ -267,7 +255,6 @@ namespace UnityEngine
 	{
 		[SerializeField] bool m_enabled = true;
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
-		public bool isActiveAndEnabled { get { return m_enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -303,9 +290,4 @@ namespace UnityEngine
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute { public readonly Type[] types; public RequireComponent(params Type[] types) { this.types = types; } }
 }

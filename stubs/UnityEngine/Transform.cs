@@ -25,11 +25,9 @@ namespace UnityEngine
 			get { return m_parent is null ? m_rot : m_parent.rotation * m_rot; }
 			set { m_rot = m_parent is null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 		public Vector3 lossyScale { get { return m_parent is null ? m_scale : Vector3.Scale(m_parent.lossyScale, m_scale); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -43,17 +41,11 @@ namespace UnityEngine
 			p = Quaternion.Inverse(m_rot) * (p - m_pos);
 			return new Vector3(p.x / m_scale.x, p.y / m_scale.y, p.z / m_scale.z);
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 		public Matrix4x4 localToWorldMatrix {
 			get { Matrix4x4 m = Matrix4x4.TRS(m_pos, m_rot, m_scale); return m_parent is null ? m : m_parent.localToWorldMatrix * m; }
 		}
-		public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
-		public void LookAt(Transform target) { LookAt(target.position); }
-		public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
 
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
-		public Transform root { get { return m_parent is null ? this : m_parent.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
@@ -104,12 +96,10 @@ namespace UnityEngine
 
 		public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = new Vector3(value.x, value.y, localPosition.z); } }
 		public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
-		public Rect rect { get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); } }
 	}
 
 	public static class RectTransformUtility
 	{
-		public static bool RectangleContainsScreenPoint(RectTransform rt, Vector2 screenPoint) { return RectangleContainsScreenPoint(rt, screenPoint, null); }
 		public static bool RectangleContainsScreenPoint(RectTransform rt, Vector2 screenPoint, Camera cam)
 		{
 			Vector3 c = rt.position, s = Vector3.Scale(rt.sizeDelta, rt.lossyScale);

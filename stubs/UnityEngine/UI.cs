@@ -4,7 +4,6 @@ namespace UnityEngine.UI
 	public class Graphic : MonoBehaviour
 	{
 		public Color color = Color.white;
-		public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
 	}
 
 	public class Text : Graphic
@@ -18,7 +17,6 @@ namespace UnityEngine.UI
 
 	public class RawImage : Graphic
 	{
-		public Texture texture;
 		public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
 	}
 }

@@ -294,15 +294,15 @@ public class hud : MonoBehaviour
             {
                 if (itms[r].hud_inventory == true && itms[r].itm_collectible == true && _gamedata._explorer.get_key(itms[r].key) == true)
                 {
-                    // Each accepted entry takes the next pooled slot. There are only 10 slots, so
-                    // more than 10 visible items would run past the pool.
-                    hud_item itm = items[pos].gameObject.GetComponent<hud_item>();
                     if (itms[r].npc_collectible == false)
                     {
                         if (_gamedata.key_is_on((int)itms[r].key) == true)
                         {
                             if (_gamedata.plr_data.collectibles_count[(int)itms[r].type] > 0)
                             {
+                                // Each accepted entry takes the next pooled slot. There are only 10 slots, so
+                                // more than 10 visible items would run past the pool.
+                                hud_item itm = items[pos].gameObject.GetComponent<hud_item>();
                                 if (itms[r].icon != null)
                                 {
                                     itm.image.gameObject.GetComponent<Image>().sprite = itms[r].icon;
@@ -422,16 +422,15 @@ public class hud : MonoBehaviour
                 if (itms[r].hud_inventory == true)
                 {
 
-                    // The slot is fetched before the filters below and is simply reused when they
-                    // skip an entry. That means pos can reach 10 only when more than 10 weapons
-                    // are shown.
-                    hud_item itm = weapons[pos].gameObject.GetComponent<hud_item>();
-
                     if (itms[r].npc_collectible == true || itms[r].itm_collectible == true)
                         continue;
 
                     if (_gamedata.key_is_on((int)itms[r].key) == false)
                         continue;
+
+                    // The slot is fetched after the filters above, so pos reaches 10 only when
+                    // more than 10 weapons are shown.
+                    hud_item itm = weapons[pos].gameObject.GetComponent<hud_item>();
 
                     if (itms[r].icon != null)
                     {

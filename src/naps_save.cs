@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class naps_saves_slot
@@ -38,31 +39,29 @@ public class naps_saves_slot
 			String save_floats = String.Empty;
 			
 			string[] arr;
-			arr = new string[512];
-			// Keys are copied into a fixed 512-entry buffer, so a slot holding more than 512 keys
-			// of one kind makes CopyTo throw.
+			arr = new string[strings.Count];
 			strings.Keys.CopyTo(arr,0);
 			for (int i=0; i<strings.Keys.Count; i++)
 			{
-				// Each entry is written as key|value§, so a key or value containing '|' or '§'
-				// will not read back as written.
+				// Each entry is written as key|value§, so a key containing '|', or a key or value
+				// containing '§', will not read back as written.
 				save_strings += (arr[i]+"|"+strings[arr[i]].ToString()+"§");
 			}
 			
-			arr = new string[512];
+			arr = new string[ints.Count];
 			ints.Keys.CopyTo(arr,0);
 			for (int i=0; i<ints.Keys.Count; i++)
 			{
-				save_ints += (arr[i]+"|"+ints[arr[i]].ToString()+"§");
+				save_ints += (arr[i]+"|"+ints[arr[i]].ToString(CultureInfo.InvariantCulture)+"§");
 			}
 			
-			arr = new string[512];
+			arr = new string[floats.Count];
 			floats.Keys.CopyTo(arr,0);
 			for (int i=0; i<floats.Keys.Count; i++)
 			{
-				// Floats are written with the current culture's ToString, and load parses them the
-				// same way, so both sides must run under the same culture.
-				save_floats += (arr[i]+"|"+floats[arr[i]].ToString()+"§");
+				// Floats are written and parsed in the invariant culture, so a culture change between
+				// save and load reads them back the same.
+				save_floats += (arr[i]+"|"+floats[arr[i]].ToString(CultureInfo.InvariantCulture)+"§");
 			}
 
 			// Each slot uses three preference keys: name plus _strings_, _ints_ and _floats_.
@@ -100,7 +99,7 @@ public class naps_saves_slot
 		if (arrs!=null)
 			for (int i=0; i<arrs.Length; i++)
 				{
-					string[] parse_values = arrs[i].Split("|"[0]);
+					string[] parse_values = arrs[i].Split("|"[0], 2);
 					// Pieces without a '|' are skipped, which includes the empty piece after the
 					// trailing '§'.
 					if (parse_values.Length>=2)
@@ -112,7 +111,7 @@ public class naps_saves_slot
 				{
 					string[] parse_values = arri[i].Split("|"[0]);
 					if (parse_values.Length>=2)
-						ints.Add(parse_values[0], int.Parse(parse_values[1]));
+						ints.Add(parse_values[0], int.Parse(parse_values[1], CultureInfo.InvariantCulture));
 				}
 			
 		if (arrf!=null)
@@ -120,7 +119,7 @@ public class naps_saves_slot
 			{
 				string[] parse_values = arrf[i].Split("|"[0]);
 				if (parse_values.Length>=2)
-					floats.Add(parse_values[0], float.Parse(parse_values[1]));
+					floats.Add(parse_values[0], float.Parse(parse_values[1], CultureInfo.InvariantCulture));
 			}
 	}
 	public void SetInt(string key, int value)

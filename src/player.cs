@@ -328,6 +328,9 @@ public class player : MonoBehaviour
 				_smr[num_smr++] = _s;
 		}
 
+		// The previous model's instanced materials go with it.
+		for( int i = 0; i < num_mtl; i++ )
+			Destroy( material[i] );
 		num_mtl = 0;
 		material			= new Material[8];
 
@@ -1054,7 +1057,7 @@ public class player : MonoBehaviour
 
 			for(int i = 0; i < hitColliders.Length; i++)
 			{
-				if(hitColliders[i].gameObject == attached_sword)
+				if(hitColliders[i].transform == attached_sword)
 					continue;
 				if(hitColliders[i].gameObject == gameObject)
 					continue;
@@ -1424,6 +1427,8 @@ public class player : MonoBehaviour
 				}
 				else
 					_gamedata._explorer.island_enter( over_stair.gameObject.GetComponent<stair>() );
+
+				return;
 			}
 				
 			if(carry_object == null)
@@ -1460,10 +1465,10 @@ public class player : MonoBehaviour
 				if(room_npcs[i]._instance.gameObject.activeSelf)
 				if(Vector3.Distance(transform.position, room_npcs[i]._instance.transform.position) < room_npcs[i].get_talk_range() )
 				{
-					// A negative dot product means the hero and the character face each other,
-					// which is required to start talking.
+					// A negative dot product means opposite facings; with the character ahead of the
+					// hero they face each other, which is required to start talking.
 					float rel = Vector3.Dot(room_npcs[i]._instance.transform.forward, transform.forward);
-					if(rel < 0.0f)
+					if(rel < 0.0f && Vector3.Dot(room_npcs[i]._instance.transform.position - transform.position, transform.forward) > 0.0f)
 					{
 						_gamedata.dialog_npc		= room_npcs[i];
 						room_npcs[i].start_dialog();
@@ -2491,7 +2496,7 @@ public class player : MonoBehaviour
 	{
 		Vector3 h					= _explorer.get_camera().transform.position - transform.position;
 		// Turns the hero away from the camera to show the collected item.
-		float angle				= Mathf.Atan2(h.z, h.x) * 180.0f/3.14f + 180.0f;
+		float angle				= Mathf.Atan2(h.x, h.z) * 180.0f/3.14f + 180.0f;
 		Vector3 rot					= transform.rotation.eulerAngles;
 		rot.y						= angle;
 		transform.rotation			= Quaternion.Euler(rot);
@@ -2568,8 +2573,9 @@ public class player : MonoBehaviour
 		}
 
 		
-		// During invulnerability or after death further hits are ignored.
-		if(invulnerable_time > 0)
+		// During invulnerability, an animation's invulnerable window or after death further hits
+		// are ignored.
+		if(invulnerable_time > 0 || invulnerable_enabled)
 			return false;
 			
 		if(_gamedata.plr_data.lives <= 0)

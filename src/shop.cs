@@ -49,6 +49,7 @@ public class shop : MonoBehaviour {
 	private float drag_time;
 	private float drag_offset_start;
 	private float drag_angle_start;
+	private int drag_area;
 	private float man_angle;
 	private float target_angle;
 	private float angle_dmp;
@@ -459,6 +460,7 @@ public class shop : MonoBehaviour {
 	
 	private void set_page_items() {
 		Transform[] transfs = null;
+		items_count = 0;
 		
 		_shop_mini.gameObject.SetActive(true);
 		switch(current_page) {
@@ -590,10 +592,10 @@ public class shop : MonoBehaviour {
 					descriptors[i] = ac.shop_item;
 				}
 				
-				// If a descriptor has no sku, the instance name is used instead. The sku must be
-				// "id_" followed by an integer, or int.Parse throws.
+				// If a descriptor has no sku, the instance name without its clone suffix is used
+				// instead. The sku must be "id_" followed by an integer, or int.Parse throws.
 				if(descriptors[i].sku == null || descriptors[i].sku.Length <= 0) {
-					descriptors[i].sku = transf.gameObject.name;
+					descriptors[i].sku = transf.gameObject.name.Replace("(Clone)", string.Empty);
 				}
 				if(descriptors[i].sku != null && descriptors[i].sku.Length > 0) {
 					string str = descriptors[i].sku.Replace("id_", string.Empty);
@@ -743,6 +745,10 @@ public class shop : MonoBehaviour {
 			
 			type = UI_AREA_ITEMS;
 		}
+		// A drag keeps the area it began in, wherever the finger moves.
+		if(pressed) {
+			type = drag_area;
+		}
 		
 		if(input_class.get_click(0) == true) {
 			if(pressed == false) {
@@ -762,6 +768,7 @@ public class shop : MonoBehaviour {
 				}
 				
 				pressed = true;
+				drag_area = type;
 				prev_pos = click;
 				swipe = new Vector2(0f,0f);
 				swiped = false;

@@ -453,8 +453,8 @@ public class shop_item : MonoBehaviour {
 			}	
 		}
 
-		if(discount.gameObject.activeSelf) {
-			// The discount banner enabled in init is hidden again on the first Update.
+		if(discount.gameObject.activeSelf && !descriptor.discounted) {
+			// The discount banner enabled in init is hidden once the entry is no longer discounted.
 			discount.gameObject.SetActive(false);
 		}
 

@@ -43,8 +43,8 @@ public class short_shop_item : MonoBehaviour {
 		return extend_time;
 	}
 	public float get_extension() {
-		// Example: item_size 60, fully open, gives 60 + 120 = 180.
-		return item_size + extend_time * item_size * 2f;
+		// Example: item_size 60, fully open, gives 60 + 180 = 240, the size Update gives it.
+		return item_size + extend_time * ( item_large_size - item_size );
 	}
 
 	public void init() {
@@ -75,7 +75,9 @@ public class short_shop_item : MonoBehaviour {
 		RectTransform rtt = this.GetComponent<RectTransform>();
 		pos = rtt.anchoredPosition;
 
-		init();
+		// fold or unfold may have initialised the entry already; its state is kept.
+		if(!initialized)
+			init();
 	}
 
 	public void alert_off() {
@@ -125,8 +127,7 @@ public class short_shop_item : MonoBehaviour {
 				// Opens twice as fast as it closes (factor 8 against 4).
 				this.extend_time += Time.deltaTime * 8f;
 				if(this.extend_time >= 1f) {
-					// extend_time is not clamped here, so it can stay slightly above 1 and the
-					// entry overshoots the large size a little.
+					this.extend_time = 1f;
 					buttons.gameObject.SetActive(true);
 				}
 			}

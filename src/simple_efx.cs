@@ -16,10 +16,9 @@ public class simple_efx : MonoBehaviour {
 	private game_data _gamedata;
 
 	void Start () {
-		audio_source = null;
-		// audio_source stays null when an AudioSource already exists, and then play_sound plays
-		// nothing.
-		if(this.gameObject.GetComponent<AudioSource>() == null) {
+		// An AudioSource already on the effect is used; otherwise one is added.
+		audio_source = this.gameObject.GetComponent<AudioSource>();
+		if(audio_source == null) {
 			audio_source = this.gameObject.AddComponent<AudioSource>();
 		}
 		_gamedata = game_data.Instance();

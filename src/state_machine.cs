@@ -70,10 +70,10 @@ public class state_machine {
 			state_exit_methods[prev_state]();
 		}
 
-		// The state switches only if the target has an enter callback; otherwise current_state is
-		// unchanged, although prev_state was already overwritten.
-		if(next_state != -1 && state_enter_methods != null && prev_state != next_state && next_state < state_enter_methods.Length && state_enter_methods[next_state] != null) {
-			state_enter_methods[next_state]();
+		// The state switches to any target below num_states; its enter callback runs when it has one.
+		if(next_state != -1 && state_enter_methods != null && prev_state != next_state && next_state < state_enter_methods.Length) {
+			if(state_enter_methods[next_state] != null)
+				state_enter_methods[next_state]();
 			current_state = next_state;
 			timer = time;
 		}

@@ -75,6 +75,29 @@ public class hud_tests : scene_test {
 	}
 
 	[Fact]
+	public void ten_weapons_and_ten_items_fill_their_rows_and_later_entries_are_skipped() {
+		// the catalogue holds more entries than the rows have slots
+		PlayerLoop.Reset();
+		game_data.reset();
+		host.scene = hero_scene.build();
+		for(int i = 0; i < 5; i++)
+			Object.Instantiate(host.scene.game.Find("Itm_Shield"), host.scene.game);
+		for(int i = 0; i < 9; i++)
+			Object.Instantiate(host.scene.game.Find("Itm_Gem"), host.scene.game);
+		Object.Instantiate(host.scene.game.Find("Itm_BossKey"), host.scene.game);
+		host.frames(1);
+		gd = game_data.Instance();
+		foreach(_keys k in new[] { _keys.item_shield, _keys.item_lantern, _keys.item_shovel, _keys.item_bow, _keys.item_bomb, _keys.item_gem, _keys.boss_key })
+			gd._explorer.set_key(k, true, false);
+		gd.plr_data.collectibles_count[(int)ItemType.Itm_Gem] = 1;
+
+		host.run("hold I 1");
+		host.frames(10);
+		Assert.Equal(10, shown("inventory/weapons").Length);
+		Assert.Equal(10, shown("inventory/items").Length);
+	}
+
+	[Fact]
 	public void tapping_an_item_shows_its_description_with_quotes_in_red() {
 		gd._explorer.set_key(_keys.item_gem, true, false);
 		gd.plr_data.collectibles_count[(int)ItemType.Itm_Gem] = 1;

@@ -29,6 +29,10 @@ public class shop_tests : scene_test {
 	[Fact]
 	public void shop_pages_swipe_turn_wear_buy_and_set() {
 		gd.plr_data.collectibles_count[(int)ItemType.ITEM_COIN] = 5;
+		// the chain mail has no sku: its sku comes from its name
+		Transform chain = host.scene.game.GetComponent<actor_shop_items>().armours[1];
+		chain.name = "id_1";
+		chain.GetComponent<actor_armour>().shop_item.sku = "";
 		run("shop");
 		Assert.Equal("Tunic", card("title"));
 		Assert.Equal("skin_0_0", skin);
@@ -43,6 +47,11 @@ public class shop_tests : scene_test {
 		Assert.False(shown("canvas/shop_item(Clone)/armour_info/magnet"));
 		run("drag 640 450 740 450 3");
 		Assert.NotEqual(0f, shop.Find("_man_").localEulerAngles.y);
+		// a turn that ends over the row still only turns the character
+		float turned = shop.Find("_man_").localEulerAngles.y;
+		run("drag 640 300 480 50 3");
+		Assert.Equal("Chain mail", card("title"));
+		Assert.NotEqual(turned, shop.Find("_man_").localEulerAngles.y);
 
 		run("click buy_short");
 		Assert.Equal(2, coins);
@@ -75,6 +84,14 @@ public class shop_tests : scene_test {
 		Assert.Equal("Hero", card("title"));
 		Assert.False(model.Find("dress").gameObject.activeSelf);
 		Assert.False(model.Find("shields").gameObject.activeSelf);
+
+		// the magnet page (its button is not on this screen) has no goods: the old row is left alone
+		Transform old = shop.Find("items/naked_1(Clone)");
+		shop.GetComponent<shop>().button_click(new int[] { 4 });
+		host.frames(2);
+		Quaternion sway = old.localRotation;
+		host.frames(5);
+		Assert.Equal(sway, old.localRotation);
 		run("game");
 
 		restart();
@@ -123,6 +140,23 @@ public class shop_tests : scene_test {
 		run("click shop_mini/icon");
 		Assert.False(shown("canvas/shop_mini/buttons"));
 		Assert.Equal(60f, mini.sizeDelta.y);
+
+		// a discounted card keeps its banner
+		it.descriptor.discounted = true;
+		it.descriptor.discount_amount = "-50%";
+		it.init();
+		host.frames(2);
+		Assert.True(shown("canvas/task/discount"));
+		Assert.Equal("-50%", task.Find("discount/txt").GetComponent<Text>().text);
+
+		// a mini shop unfolded before its first frame stays open
+		Transform other = shop_scene.build();
+		other.GetComponent<shop>().enabled = false;
+		short_shop_item m = other.Find("canvas/shop_mini").GetComponent<short_shop_item>();
+		m.unfold();
+		host.frames(10);
+		Assert.True(m.get_unfolded());
+		Assert.True(other.Find("canvas/shop_mini/buttons").gameObject.activeSelf);
 	}
 
 	[Fact]

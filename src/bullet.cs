@@ -29,7 +29,7 @@ public class bullet : MonoBehaviour {
 
 		Vector3 d = origin.position - transform.position;
 		d.y = 0f;
-		transform.rotation = Quaternion.Euler(0f, Mathf.Atan2(d.x, d.z) * 180.0f/3.1415926535f, 0f);
+		transform.rotation = Quaternion.Euler(0f, Mathf.Atan2(d.x, d.z) * 180.0f/Mathf.PI, 0f);
 		travelled = 0f;
 		Debug.Log("bullet sent back");
 	}

@@ -36,7 +36,7 @@ public class chasing_enemy : MonoBehaviour {
 		player p = _gamedata._explorer.get_player();
 		Vector3 d = p.transform.position - _instance.position;
 		d.y = 0f;
-		float an = Mathf.Atan2(d.x, d.z) * 180.0f/3.1415926535f;
+		float an = Mathf.Atan2(d.x, d.z) * 180.0f/Mathf.PI;
 
 		// After taking a hit it slides back along knock; after striking it rests; neither chases.
 		if(hurt > 0f) {

@@ -662,7 +662,7 @@ public class player : MonoBehaviour
 		if(_gamedata.dialog_npc != null)
 		{
 			Vector3 h					= _gamedata.dialog_npc._instance.transform.position - transform.position;
-			float angle				= -(Mathf.Atan2(h.z, h.x)) * 180.0f/3.1415926535f + 90.0f;
+			float angle				= -(Mathf.Atan2(h.z, h.x)) * 180.0f/Mathf.PI + 90.0f;
 			Vector3 rot					= transform.rotation.eulerAngles;
 			rot.y						= angle;
 			transform.rotation			= Quaternion.Euler(rot);
@@ -1496,7 +1496,7 @@ public class player : MonoBehaviour
 				{
 						_gamedata.dialog_info			= objinfo;
 						
-						float angle					= -(Mathf.Atan2(objinfo.transform.localPosition.z - transform.localPosition.z, objinfo.transform.localPosition.x - transform.localPosition.x)) * 180.0f/3.1415926535f + 180.0f;
+						float angle					= -(Mathf.Atan2(objinfo.transform.localPosition.z - transform.localPosition.z, objinfo.transform.localPosition.x - transform.localPosition.x)) * 180.0f/Mathf.PI + 180.0f;
 						// The sign angle is folded into 0 to 180 before it sets the info camera's
 						// offset.
 						angle %= 180.0f;
@@ -1668,7 +1668,7 @@ public class player : MonoBehaviour
 			Vector3 a			= transform.localRotation.eulerAngles;
 			// The angle to the block in degrees, with 0 along world +z; it is snapped below to the
 			// nearest axis within 35 degrees, or the push is skipped.
-			a.y		= -(Mathf.Atan2(d.z, d.x)) * 180.0f/3.1415926535f + 90.0f;
+			a.y		= -(Mathf.Atan2(d.z, d.x)) * 180.0f/Mathf.PI + 90.0f;
 			a.y					%= 360.0f;
 
 				int wdir			= -1;
@@ -1804,7 +1804,7 @@ public class player : MonoBehaviour
 									for(int i = 0; i < enemies.Length; i++)
 									{
 										Vector3 d			= transform.position - enemies[i]._instance.transform.position;
-										float a				= -(Mathf.Atan2(d.z, d.x)) * 180.0f/3.1415926535f + 90.0f + 180.0f;
+										float a				= -(Mathf.Atan2(d.z, d.x)) * 180.0f/Mathf.PI + 90.0f + 180.0f;
 
 										// Auto-aim turns the hero to the nearest enemy within 3
 										// units and within 45 degrees of current facing; -1000
@@ -1837,7 +1837,7 @@ public class player : MonoBehaviour
 		if(st.fullPathHash == ht_shield || st.fullPathHash == ht_bow)
 		{
 			float ca					=  _camera.get_offset_angle();
-			float an					= -(Mathf.Atan2(axis.y, axis.x)) * 180.0f/3.1415926535f + 90.0f + ca + 180.0f;
+			float an					= -(Mathf.Atan2(axis.y, axis.x)) * 180.0f/Mathf.PI + 90.0f + ca + 180.0f;
 			
 			if(Mathf.DeltaAngle(rot.y, an) < 30)
 			{
@@ -1934,7 +1934,7 @@ public class player : MonoBehaviour
 					run_factor_target		= 0.0f;
 
 				float ca					=  _camera.get_offset_angle();
-				float an					= -(Mathf.Atan2(axis.y, axis.x)) * 180.0f/3.1415926535f + 90.0f + ca + 180.0f;
+				float an					= -(Mathf.Atan2(axis.y, axis.x)) * 180.0f/Mathf.PI + 90.0f + ca + 180.0f;
 				
 				if(Mathf.DeltaAngle(rot.y, an) < 30)
 				{

@@ -154,12 +154,12 @@ public class explorer : MonoBehaviour {
 	}
 
 	public void island_enter(door d) {
-		enter_island((_island_type)(int)d.external_link);
+		enter_island((_island_type)d.external_link);
 		_player.enter_room_from_door();
 	}
 
 	public void island_enter(stair s) {
-		enter_island((_island_type)(int)s.external_link);
+		enter_island((_island_type)s.external_link);
 		_player.enter_room_from_stair();
 	}
 

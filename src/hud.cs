@@ -721,7 +721,7 @@ public class hud : MonoBehaviour
 
         // The count panel is shown only while the current item is rechargeable, and it is
         // refreshed every frame.
-        item itm = _gamedata._game.get_item((int)_gamedata.plr_data.current_item);
+        item itm = _gamedata._game.get_item(_gamedata.plr_data.current_item);
 
         if (itm != null && itm.rechargeable == true)
         {

@@ -270,7 +270,7 @@ public class player : MonoBehaviour
 
 		// The skin is chosen by the current character and armour from the shop parameters, and any
 		// previous model is destroyed first.
-		chr = Instantiate( a.skins[_gamedata.plr_data.current_armour] , new Vector3 (0, 0, 0), Quaternion.Euler(0.0f, 180.0f, 0.0f) ) as Transform;
+		chr = Instantiate( a.skins[_gamedata.plr_data.current_armour] , new Vector3 (0, 0, 0), Quaternion.Euler(0.0f, 180.0f, 0.0f) );
 
 		int w = 0;
 		int s = _gamedata.plr_data.current_shield;
@@ -348,7 +348,7 @@ public class player : MonoBehaviour
 	public void initialize(bool respawning)
 	{
 		_gamedata = game_data.Instance();
-		_explorer = transform.parent.GetComponent<explorer>() as explorer;
+		_explorer = transform.parent.GetComponent<explorer>();
 
 		// The hit list holds up to 32 targets per swing; extra targets are not recorded and would
 		// be hit again.
@@ -911,7 +911,7 @@ public class player : MonoBehaviour
 			// Outside a shovel zone the dig only shows sparkles and plays the fail sound.
 			if(shovel_zone != null)
 			{
-				Transform o = Instantiate(prefab_shovel_particle, new Vector3 (0, 0, 0), Quaternion.Euler(0, 180, 0)) as Transform;
+				Transform o = Instantiate(prefab_shovel_particle, new Vector3 (0, 0, 0), Quaternion.Euler(0, 180, 0));
 				o.transform.position			= attached_shield.transform.TransformPoint( 0.7f, 0, 0);
 				o.transform.localRotation		= prefab_shovel_particle.transform.localRotation;
 
@@ -921,7 +921,7 @@ public class player : MonoBehaviour
 			}
 			else
 			{
-				Transform o = Instantiate(prefab_shovel_sparkles, new Vector3 (0, 0, 0), Quaternion.Euler(0, 180, 0)) as Transform;
+				Transform o = Instantiate(prefab_shovel_sparkles, new Vector3 (0, 0, 0), Quaternion.Euler(0, 180, 0));
 				o.transform.position			= attached_shield.transform.TransformPoint( 0.7f, 0, 0);
 				o.transform.localRotation		= prefab_shovel_particle.transform.localRotation;
 
@@ -1082,7 +1082,7 @@ public class player : MonoBehaviour
 
 					bool success						= enmy.hit(1, true);
 
-					Transform p								= Instantiate(success ? _gamedata.game_params.hit_prefab : _gamedata.game_params.hit_fail_prefab, new Vector3 (0, 0, 0), Quaternion.Euler(0, 180, 0)) as Transform;
+					Transform p								= Instantiate(success ? _gamedata.game_params.hit_prefab : _gamedata.game_params.hit_fail_prefab, new Vector3 (0, 0, 0), Quaternion.Euler(0, 180, 0));
 					p.transform.position					= trans_center;
 					p.transform.rotation					= success ? _gamedata.game_params.hit_prefab.rotation : _gamedata.game_params.hit_fail_prefab.rotation;
 
@@ -1253,7 +1253,7 @@ public class player : MonoBehaviour
 						hide_shield();
 
 						Debug.Log(bombprefab.gameObject.name);
-						Transform x					= Instantiate( bombprefab, new Vector3 (0.0f, 0.0f, 0.0f), new Quaternion(0.0f, 0.0f, 0.0f, 0.0f) ) as Transform;
+						Transform x					= Instantiate( bombprefab, new Vector3 (0.0f, 0.0f, 0.0f), new Quaternion(0.0f, 0.0f, 0.0f, 0.0f) );
 						Debug.Log(x.gameObject.name);
 
 						carry_bomb					= x.gameObject.GetComponent<bomb>();
@@ -1299,7 +1299,7 @@ public class player : MonoBehaviour
 
 					Transform arr					= _explorer.get_game().get_item( (int)ItemType.Itm_Bow ).ammo_prefab;
 
-					Transform t						= Instantiate( arr, new Vector3 (0.0f, 0.0f, 0.0f), new Quaternion(0.0f, 0.0f, 0.0f, 0.0f) ) as Transform;
+					Transform t						= Instantiate( arr, new Vector3 (0.0f, 0.0f, 0.0f), new Quaternion(0.0f, 0.0f, 0.0f, 0.0f) );
 					Vector3 p						= transform.position;
 					p.y								+= 0.75f;
 					t.position							= p;

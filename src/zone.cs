@@ -35,7 +35,7 @@ public class zone : MonoBehaviour {
 			return;
 
 		// The buried thing comes out a little above the spot that was dug, in the zone's room.
-		Transform t = Instantiate(buried, dig_position + new Vector3(0f, 0.5f, 0f), Quaternion.Euler(0f, 0f, 0f)) as Transform;
+		Transform t = Instantiate(buried, dig_position + new Vector3(0f, 0.5f, 0f), Quaternion.Euler(0f, 0f, 0f));
 		t.SetParent(transform.parent);
 		Debug.Log("dug out " + buried.name);
 	}

@@ -99,7 +99,7 @@ public class naps_saves_slot
 		if (arrs!=null)
 			for (int i=0; i<arrs.Length; i++)
 				{
-					string[] parse_values = arrs[i].Split("|"[0], 2);
+					string[] parse_values = arrs[i].Split('|', 2);
 					// Pieces without a '|' are skipped, which includes the empty piece after the
 					// trailing '§'.
 					if (parse_values.Length>=2)
@@ -109,7 +109,7 @@ public class naps_saves_slot
 		if (arri!=null)
 			for (int i=0; i<arri.Length; i++)
 				{
-					string[] parse_values = arri[i].Split("|"[0]);
+					string[] parse_values = arri[i].Split('|');
 					if (parse_values.Length>=2)
 						ints.Add(parse_values[0], int.Parse(parse_values[1], CultureInfo.InvariantCulture));
 				}
@@ -117,7 +117,7 @@ public class naps_saves_slot
 		if (arrf!=null)
 			for (int i=0; i<arrf.Length; i++)
 			{
-				string[] parse_values = arrf[i].Split("|"[0]);
+				string[] parse_values = arrf[i].Split('|');
 				if (parse_values.Length>=2)
 					floats.Add(parse_values[0], float.Parse(parse_values[1], CultureInfo.InvariantCulture));
 			}

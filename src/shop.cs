@@ -413,7 +413,7 @@ public class shop : MonoBehaviour {
 			
 			if(aa != null) {
 				// check magnet, and other magic powers!
-				info.transform.Find("magnet").gameObject.SetActive((aa.has_magnet) ? true : false);
+				info.transform.Find("magnet").gameObject.SetActive(aa.has_magnet);
 			}
 			break;
 		case UI_PAGE_WEAPON:
@@ -421,8 +421,8 @@ public class shop : MonoBehaviour {
 			
 			if(aw != null) {
 				// check magnet, and other magic powers!
-				info_w.transform.Find("magnet").gameObject.SetActive((aw.has_magnet) ? true : false);
-				info_w.transform.Find("neverloose").gameObject.SetActive((aw.never_loose) ? true : false);
+				info_w.transform.Find("magnet").gameObject.SetActive(aw.has_magnet);
+				info_w.transform.Find("neverloose").gameObject.SetActive(aw.never_loose);
 				info_w.transform.Find("power").transform.Find("text").gameObject.GetComponent<Text>().text = aw.damage.ToString();
 			}
 			break;
@@ -431,8 +431,8 @@ public class shop : MonoBehaviour {
 			
 			if(ash != null) {
 				// check magnet, and other magic powers!
-				info_s.transform.Find("magnet").gameObject.SetActive((ash.has_magnet) ? true : false);
-				info_s.transform.Find("neverloose").gameObject.SetActive((ash.never_loose) ? true : false);
+				info_s.transform.Find("magnet").gameObject.SetActive(ash.has_magnet);
+				info_s.transform.Find("neverloose").gameObject.SetActive(ash.never_loose);
 				info_s.transform.Find("duration").transform.Find("text").gameObject.GetComponent<Text>().text = ash.duration_time.ToString();
 			}
 			break;

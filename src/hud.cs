@@ -115,7 +115,6 @@ public class hud : MonoBehaviour
         if (keys > 0)
         {
             int pos_test = 0;
-            int pos_keys = 0;
             float pos_y = 0;
             float pos_x = 0;
 
@@ -148,7 +147,6 @@ public class hud : MonoBehaviour
                     g_keys[pos_test].operates_on_key = k;
 
                     pos_test++;
-                    pos_keys++;
                 }
             }
         }
@@ -480,7 +478,6 @@ public class hud : MonoBehaviour
 
     public void item_description_on(int type)
     {
-        bool t = true;
         item itm;
 
         itm = _gamedata._game.get_item(type);
@@ -502,7 +499,7 @@ public class hud : MonoBehaviour
                 // black again.
                 if (c == '"' || c == 8220 || c == 8221)
                 {
-                    marked ^= t;
+                    marked = !marked;
                     if (marked)
                     {
                         // black
@@ -541,8 +538,6 @@ public class hud : MonoBehaviour
     /// </summary>
     public void button_click(int[] fn)
     {
-        bool t = true;
-        
         switch (fn[0])
         {
             case 21:
@@ -559,7 +554,7 @@ public class hud : MonoBehaviour
                 }
                 break;
             case 1:
-                map_status ^= t;
+                map_status = !map_status;
                 if (map_status == true)
                     map_on();
                 else

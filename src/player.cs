@@ -144,8 +144,6 @@ public class player : MonoBehaviour
 
 	public void remove_from_hit_list(Transform t)
 	{
-		bool found = false;
-		
 		for( int i = 0; i < hit_list.Length; i++)
 			if( hit_list[i] == t)
 			{
@@ -191,10 +189,8 @@ public class player : MonoBehaviour
 
 	void Start ()
 	{
-		audio_source				= null;
-
 		if(gameObject.GetComponent<AudioSource>() == null)
-			audio_source				= gameObject.AddComponent<AudioSource>();
+			gameObject.AddComponent<AudioSource>();
 		
 		audio_source				= gameObject.GetComponent<AudioSource>();
 	}
@@ -209,8 +205,6 @@ public class player : MonoBehaviour
 		if(_gamedata.plr_data.current_item == (int)ItemType.Itm_Lantern)
 			return;
 		
-		item it = _explorer.get_game().get_item(_gamedata.plr_data.current_item);
-		
 		if(attached_shield != null)
 			attached_shield.gameObject.SetActive(false);
 	}
@@ -219,8 +213,6 @@ public class player : MonoBehaviour
 	{
 		if(_gamedata.plr_data.current_item == (int)ItemType.Itm_Lantern)
 			return;
-		
-		item it = _explorer.get_game().get_item(_gamedata.plr_data.current_item);
 		
 		if(attached_shield != null)
 			attached_shield.gameObject.SetActive(true);
@@ -272,9 +264,8 @@ public class player : MonoBehaviour
 		// previous model is destroyed first.
 		chr = Instantiate( a.skins[_gamedata.plr_data.current_armour] , new Vector3 (0, 0, 0), Quaternion.Euler(0.0f, 180.0f, 0.0f) );
 
-		int w = 0;
+		int w = _gamedata.plr_data.current_weapon;
 		int s = _gamedata.plr_data.current_shield;
-		w = _gamedata.plr_data.current_weapon;
 
 		chr.gameObject.GetComponent<actor>().set_dress( true );
 
@@ -476,7 +467,6 @@ public class player : MonoBehaviour
 			_gamedata._game.play_sound( _gamedata.game_params.snd_close_door );
 
 		animator.SetFloat("run", run_factor);
-		var st						= animator.GetCurrentAnimatorStateInfo(0);
 		controller.Move (new Vector3 (0, 0, 0) );
 	}
 

@@ -100,7 +100,7 @@ public class hud : MonoBehaviour
         dbg_save.gameObject.GetComponent<canvas_button>().camera = camera.gameObject.GetComponent<Camera>();
 
         // keytests
-        int keys = 0;
+        int num_keys = 0;
         // Values whose ToString prints just the number are not named members of _keys and are
         // skipped. The range 1..250 limits which keys can get a debug row.
         for (int r = 1; r < 251; r++)
@@ -108,17 +108,17 @@ public class hud : MonoBehaviour
             _keys k = (_keys)r;
             if (k.ToString() != null && k.ToString().Length > 0 && k.ToString().Equals(r.ToString()) == false)
             {
-                keys++;
+                num_keys++;
             }
         }
 
-        if (keys > 0)
+        if (num_keys > 0)
         {
             int pos_test = 0;
             float pos_y = 0;
             float pos_x = 0;
 
-            g_keys = new keytest[keys];
+            g_keys = new keytest[num_keys];
             // This must use the same test as the counting loop above, or g_keys would be too small
             // or left partly empty.
             for (int r = 1; r < 251; r++)

@@ -21,12 +21,12 @@ public class hud_coins : MonoBehaviour
         // The animation runs at 25 frames per second of life_time_delta over a 4×4 sprite sheet.
         frame += _gamedata.life_time_delta * 25;
         // Frame 5 gives x = 1 and y = 1, so the uv origin is (0.25, -0.25). The rect offset is
-        // 0.25 minus col.
+        // 0.25 minus row.
         float x = Mathf.FloorToInt(frame)%4;
         float y = Mathf.FloorToInt(frame/4)%4;
-        float row = x * 0.25f;
-        float col = 0.25f * y + 0.25f;
-        img.uvRect = new Rect(row,0.25f - col,0.25f,0.25f);
+        float col = x * 0.25f;
+        float row = 0.25f * y + 0.25f;
+        img.uvRect = new Rect(col,0.25f - row,0.25f,0.25f);
         text.text = _gamedata.plr_data.collectibles_count[(int)collectible_type.ITEM_COIN].ToString();
     }
 }

@@ -251,8 +251,8 @@ public class player : MonoBehaviour
 	{
 		game _game = _explorer.get_game();
 		parameters _parms = _game.get_parms();
-		Transform[] chraracters = _parms.gameObject.GetComponent<actor_shop_items>().characters;
-		actor_character a = chraracters[_gamedata.plr_data.current_character].gameObject.GetComponent<actor_character>();
+		Transform[] characters = _parms.gameObject.GetComponent<actor_shop_items>().characters;
+		actor_character a = characters[_gamedata.plr_data.current_character].gameObject.GetComponent<actor_character>();
 
 		if(chr != null)
 		{
@@ -1320,7 +1320,7 @@ public class player : MonoBehaviour
 				carry_bomb.transform.SetParent( _explorer.get_room().transform);
 				carry_bomb.transform.localRotation = transform.localRotation;
 				
-				Vector3 talos					= transform.position;
+				Vector3 release_position					= transform.position;
 
 				// With the stick pushed past half travel (squared magnitude 0.25) and a free pose,
 				// the bomb is thrown; otherwise it is set down 0.3 above the feet.
@@ -1342,8 +1342,8 @@ public class player : MonoBehaviour
 					return;
 				}
 
-				talos.y							+= 0.3f;
-				carry_bomb.gameObject.GetComponent<bomb>().release(talos);
+				release_position.y							+= 0.3f;
+				carry_bomb.gameObject.GetComponent<bomb>().release(release_position);
 				
 				push_back						= 0.5f;
 				push_back_angle					= transform.localRotation.eulerAngles.y;
@@ -1363,7 +1363,7 @@ public class player : MonoBehaviour
 				carry_object.transform.SetParent( _explorer.get_room().transform);
 				carry_object.transform.localRotation = transform.localRotation;
 			
-				Vector3 talos				= transform.position;
+				Vector3 release_position				= transform.position;
 
 				// Objects without carryable_info default to launchable.
 				bool launchable = true;
@@ -1386,7 +1386,7 @@ public class player : MonoBehaviour
 					return;
 				}
 
-				carry_object.gameObject.GetComponent<carryable>().release(talos);
+				carry_object.gameObject.GetComponent<carryable>().release(release_position);
 			
 				push_back						= 0.5f;
 				push_back_angle					= transform.localRotation.eulerAngles.y + 180;

@@ -401,10 +401,10 @@ public class shop : MonoBehaviour {
 		
 		// Each page's items carry only one of these components, so the others come back null and
 		// are checked before use.
-		Transform weapon = items[index[current_page]];
-		actor_weapon aw = weapon.gameObject.GetComponent<actor_weapon>();
-		actor_shield ash = weapon.gameObject.GetComponent<actor_shield>();
-		actor_armour aa = weapon.gameObject.GetComponent<actor_armour>();
+		Transform shown_item = items[index[current_page]];
+		actor_weapon aw = shown_item.gameObject.GetComponent<actor_weapon>();
+		actor_shield ash = shown_item.gameObject.GetComponent<actor_shield>();
+		actor_armour aa = shown_item.gameObject.GetComponent<actor_armour>();
 		switch(current_page) {
 		case UI_PAGE_CHARACTERS:
 			break;
@@ -701,11 +701,11 @@ public class shop : MonoBehaviour {
 			_first_update = false;
 		}
 		
-		Vector3 paz = _items.transform.localPosition;
+		Vector3 row_position = _items.transform.localPosition;
 		// The row is shifted 0.2 to the right of the offset. Items are laid out at -0.4 + i*0.4
 		// under _items, so the sign and spacing here must match set_indices and the snap code.
-		paz.x = 0.2f + offset[current_page];
-		_items.transform.localPosition = paz;
+		row_position.x = 0.2f + offset[current_page];
+		_items.transform.localPosition = row_position;
 
 		for(int i = 0; i < items_count; i++) {
 			Transform transf = items[i];
@@ -827,13 +827,13 @@ public class shop : MonoBehaviour {
 					// The inch value is multiplied by 2.54, so these values are centimetres, which
 					// is why the _cm thresholds are used. When dpi is 0 the division gives
 					// infinity or NaN, but the result is only used inside the dpi check below.
-					float widthInches = Screen.width/Screen.dpi * 2.54f;
-					float heightInches = Screen.height/Screen.dpi * 2.54f;
+					float width_cm = Screen.width/Screen.dpi * 2.54f;
+					float height_cm = Screen.height/Screen.dpi * 2.54f;
 					
 					if(Screen.dpi != 0) {
 						// we are on mobile
-						diff.x *= widthInches;
-						diff.y *= heightInches;
+						diff.x *= width_cm;
+						diff.y *= height_cm;
 						
 						treshold = new Vector2(
 							parms.player_swipe_h_threshold_cm,

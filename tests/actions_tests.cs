@@ -51,7 +51,7 @@ public class actions_tests : scene_test, IDisposable {
 	}
 
 	[Fact]
-	public void job12_stick_walks_slow_ice_fall_and_footsteps() {
+	public void stick_walks_slow_ice_fall_and_footsteps() {
 		host.run("hold D 30");
 		Assert.InRange(pos.x, 3.7f, 4.3f);
 		Assert.InRange(pos.z, -0.1f, 0.1f);
@@ -80,7 +80,7 @@ public class actions_tests : scene_test, IDisposable {
 	}
 
 	[Fact]
-	public void job13_sword_alternates_aims_and_strikes_once_per_swing() {
+	public void sword_alternates_aims_and_strikes_once_per_swing() {
 		gd._explorer.set_key(_keys.item_sword, true, false);
 		lever lv = thing("lever").GetComponent<lever>();
 		put(6.3f, 4, 0);
@@ -109,7 +109,7 @@ public class actions_tests : scene_test, IDisposable {
 	}
 
 	[Fact]
-	public void job14_lantern_shovel_shield_bow_bomb() {
+	public void lantern_shovel_shield_bow_bomb() {
 		hold_item(ItemType.Itm_Lantern);
 		put(5, -4, 90);
 		host.run("hold E 1");
@@ -168,7 +168,7 @@ public class actions_tests : scene_test, IDisposable {
 	}
 
 	[Fact]
-	public void job20_hits_blink_kill_respawn_and_pits() {
+	public void hits_blink_kill_respawn_and_pits() {
 		Transform joypad = host.scene.hud.Find("joypad");
 		GameObject body = hero.transform.Find("_man_/body").gameObject;
 		put(6, 8, 0);

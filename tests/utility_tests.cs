@@ -6,10 +6,10 @@ using UnityEngine;
 using Xunit;
 
 [Collection("scene")]
-public class engine_jobs_tests : IDisposable {
+public class utility_tests : IDisposable {
 	CultureInfo culture = CultureInfo.CurrentCulture;
 
-	public engine_jobs_tests() {
+	public utility_tests() {
 		PlayerPrefs.path = Path.GetTempFileName();
 		PlayerLoop.Reset();
 		game_data.reset();
